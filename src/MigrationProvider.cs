@@ -388,11 +388,9 @@ namespace MigrationToolkit
             // Source configuration
             try
             {
+                // Only the target connection string goes into SqlHelperClass, so the CMS API works
+                // against the target; the source one is read from these settings in step 1.
                 mSourceSettings = new CustomAppConfig(this.SourceFolder);
-                // The source connection string is written into the process AppSettings, and the
-                // target one into SqlHelperClass. The CMS API then works against the target while
-                // the source is read separately.
-                System.Configuration.ConfigurationManager.AppSettings["CMSConnectionString"] = Convert.ToString(mSourceSettings.AppSettings["CMSConnectionString"]);
             }
             catch (Exception ex)
             {

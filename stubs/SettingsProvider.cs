@@ -5,8 +5,6 @@ using System.Data;
 
 namespace CMS.SettingsProvider
 {
-    public class SettingsKeyProvider { }
-
     public class Query { }
 
     public class QueryProvider { }
