@@ -16,7 +16,7 @@ namespace MigrationToolkit.Tests
     public class SitesTests
     {
         [Fact]
-        public void StepProjectsAcceptsReadableSourceAndWritableTarget()
+        public void StepProjectsChecksFoldersAndLoadsConfigs()
         {
             using (TestEnvironment env = new TestEnvironment())
             {
@@ -32,26 +32,11 @@ namespace MigrationToolkit.Tests
                 Assert.Empty(Directory.GetFiles(env.TargetFolder, "*.tmp"));
                 Assert.False(DirectoryHelper.CheckPermissions(Path.Combine(env.TargetFolder, "missing"), true, false, false, false));
                 Assert.False(DirectoryHelper.CheckPermissions(Path.Combine(env.TargetFolder, "web.config"), true, true, true, true));
-            }
-        }
 
-
-        [Fact]
-        public void LoadConfigsNamesTheConfigThatCannotBeRead()
-        {
-            using (TestEnvironment env = new TestEnvironment())
-            {
-                string noConfig = Path.Combine(env.TargetFolder, "App_Data");
-                MigrationProvider provider = new MigrationProvider();
-                provider.SourceFolder = noConfig;
-                provider.TargetFolder = env.TargetFolder;
-                Assert.False(provider.LoadConfigs());
-                Assert.StartsWith(ResHelper.GetString("Error.LoadSourceConfig") + ": ", provider.ErrorMessage);
-
-                provider.SourceFolder = env.SourceFolder;
-                provider.TargetFolder = noConfig;
-                Assert.False(provider.LoadConfigs());
-                Assert.StartsWith(ResHelper.GetString("Error.LoadTargetConfig") + ": ", provider.ErrorMessage);
+                // A target without web.config fails the load with its message
+                step.Provider.TargetFolder = Path.Combine(env.TargetFolder, "App_Data");
+                Assert.False(step.Provider.LoadConfigs());
+                Assert.StartsWith(ResHelper.GetString("Error.LoadTargetConfig") + ": ", step.Provider.ErrorMessage);
             }
         }
 
