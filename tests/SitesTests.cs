@@ -96,6 +96,8 @@ namespace MigrationToolkit.Tests
             DataRow admin = env.Target("SELECT * FROM CMS_User WHERE UserName = 'administrator'").Rows[0];
             Assert.Equal("admin@example.com", admin["Email"]);
             Assert.True((bool)admin["UserIsGlobalAdministrator"]);
+            // The source's CMSDefaultUserID (1, administrator) becomes the site's default user
+            Assert.Equal(admin["UserID"] + " SHA1", Rows(env, "SELECT KeyValue FROM CMS_SettingsKey WHERE KeyName = 'CMSDefaultUserID' AND SiteID = @p0", siteId) + " " + admin["UserPasswordFormat"]);
             DataRow smith = env.Target("SELECT * FROM CMS_User WHERE UserName = 'jsmith'").Rows[0];
             Assert.Equal("5f4dcc3b5aa765d61d8327deb882cf99|cs-CZ|True|False", smith["UserPassword"] + "|" + smith["PreferredCultureCode"] + "|" + smith["UserIsEditor"] + "|" + smith["UserIsGlobalAdministrator"]);
             Assert.Equal(3L, Count(env, "SELECT COUNT(*) FROM CMS_UserSite WHERE SiteID = @p0", siteId));
