@@ -1,0 +1,1 @@
+<h2><%# Eval("ArticleTitle") %></h2>
