@@ -67,10 +67,10 @@ namespace MigrationToolkit.Tests
             Assert.True(Convert.ToInt32(Scalar("SELECT COUNT(*) FROM CMS_Permission WHERE ClassID = @p0", ci["ClassID"])) > 0);
             Assert.Equal(2L, Scalar("SELECT COUNT(*) FROM CMS_ClassSite JOIN CMS_Class USING (ClassID) WHERE ClassName LIKE 'custom.%'"));
 
-            // The generated queries are plain SQL that the target database runs
+            // Generated queries are SQL that the target runs (those without parameters are tried)
             DataTable queries = env.Target("SELECT QueryName, QueryText FROM CMS_Query WHERE QueryClassID = @p0 ORDER BY QueryName", ci["ClassID"]);
             Assert.Equal(new[] { "delete", "insert", "select", "selectall", "selectdocuments", "selectlatest", "selectversions", "searchtree", "update" }.OrderBy(q => q), queries.Rows.Cast<DataRow>().Select(r => (string)r["QueryName"]));
-            foreach (DataRow q in queries.Rows.Cast<DataRow>().Where(r => ((string)r["QueryText"]).StartsWith("SELECT")))
+            foreach (DataRow q in queries.Rows.Cast<DataRow>().Where(r => !((string)r["QueryText"]).Contains("@")))
             {
                 env.Target((string)q["QueryText"]);
             }
