@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using CMS.SettingsProvider;
 using Xunit;
 
 namespace MigrationToolkit.Tests
@@ -122,12 +123,18 @@ namespace MigrationToolkit.Tests
             Assert.Equal(css["StylesheetID"], css["SiteDefaultStylesheetID"]);
         }
 
+    }
+
+
+    /// <summary>Branches of MigrateClasses, on a target of their own.</summary>
+    public class ClassesBranchTests
+    {
         [Fact]
         public void TakenNamesGetNewOnesAndACoupledTypeWithoutFormStopsTheStep()
         {
             using (TestEnvironment e = new TestEnvironment())
             {
-                e.Target("CREATE TABLE CUSTOM_Article (X INTEGER)");
+                SqlHelperClass.GetConnection().ExecuteNonQuery("CREATE TABLE CUSTOM_Article (X INTEGER)", null);
                 string meta = Path.Combine(e.SourceFolder, "CMSDesk/Metadata/custom/broken");
                 Directory.CreateDirectory(meta);
                 File.WriteAllText(Path.Combine(meta, "settings.config"), "<settings><add key=\"tablename\" value=\"CUSTOM_Broken\" /></settings>");
