@@ -7,7 +7,7 @@ using Xunit;
 
 namespace MigrationToolkit.Tests
 {
-    /// <summary>The sample source migrated once into a fresh target; the tests read the results.</summary>
+    /// <summary>The sample source migrated once into a fresh target.</summary>
     public class MigratedSample : IDisposable
     {
         public TestEnvironment Env = new TestEnvironment();
@@ -16,103 +16,91 @@ namespace MigrationToolkit.Tests
     }
 
 
-    /// <summary>Document types, page templates, user controls, transformations, queries and the stylesheet (issue 6).</summary>
+    /// <summary>Document types, page templates, user controls, transformations, queries, stylesheet (issue 6).</summary>
     public class ClassesTests : IClassFixture<MigratedSample>
     {
         private readonly TestEnvironment env;
 
         public ClassesTests(MigratedSample sample) { env = sample.Env; }
 
-        private object Scalar(string sql, params object[] values)
+        /// <summary>The first column of the rows, joined by ",".</summary>
+        private string Rows(string sql, params object[] values)
         {
-            DataTable dt = env.Target(sql, values);
-            return (dt.Rows.Count > 0) ? dt.Rows[0][0] : null;
+            return string.Join(",", env.Target(sql, values).Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])));
         }
 
-        private string[] Columns(string table)
-        {
-            return env.Target("PRAGMA table_info(" + table + ")").Rows.Cast<DataRow>().Select(r => (string)r["name"]).ToArray();
-        }
-
-        private string Target(string path) { return Path.Combine(env.TargetFolder, path); }
+        private byte[] Bytes(string root, string path) { return File.ReadAllBytes(Path.Combine(root, path)); }
 
         [Fact]
         public void PageTemplatesGoIntoTheSiteCategoryWithTheirFiles()
         {
-            DataTable dt = env.Target("SELECT * FROM CMS_PageTemplate JOIN CMS_PageTemplateCategory ON PageTemplateCategoryID = CategoryID JOIN CMS_PageTemplateSite USING (PageTemplateID) JOIN CMS_Site USING (SiteID) ORDER BY PageTemplateCodeName");
-            Assert.Equal(new[] { "testsite.home", "testsite.text" }, dt.Rows.Cast<DataRow>().Select(r => (string)r["PageTemplateCodeName"]));
-            Assert.Equal("Test site", dt.Rows[0]["CategoryDisplayName"]);
-            Assert.Equal("testsite", dt.Rows[0]["SiteName"]);
-            Assert.Equal("Home page", dt.Rows[0]["PageTemplateDisplayName"]);
-            Assert.Equal("~/CMSTemplates/testsite/CMSTemplates/home.aspx", dt.Rows[0]["PageTemplateFileName"]);
-            Assert.True(File.Exists(Target("CMSTemplates/testsite/CMSTemplates/home.aspx")));
-            Assert.Equal(File.ReadAllText(Path.Combine(env.SourceFolder, "CMSTemplates/text.aspx.cs")), File.ReadAllText(Target("CMSTemplates/testsite/CMSTemplates/text.aspx.cs")));
+            Assert.Equal("testsite.home Home page Test site testsite ~/CMSTemplates/testsite/CMSTemplates/home.aspx,testsite.text Text page Test site testsite ~/CMSTemplates/testsite/CMSTemplates/text.aspx",
+                Rows("SELECT PageTemplateCodeName || ' ' || PageTemplateDisplayName || ' ' || CategoryDisplayName || ' ' || SiteName || ' ' || PageTemplateFileName FROM CMS_PageTemplate JOIN CMS_PageTemplateCategory ON PageTemplateCategoryID = CategoryID JOIN CMS_PageTemplateSite USING (PageTemplateID) JOIN CMS_Site USING (SiteID) ORDER BY 1"));
+            Assert.Equal(Bytes(env.SourceFolder, "CMSTemplates/text.aspx.cs"), Bytes(env.TargetFolder, "CMSTemplates/testsite/CMSTemplates/text.aspx.cs"));
+            Assert.True(File.Exists(Path.Combine(env.TargetFolder, "CMSTemplates/testsite/CMSTemplates/home.aspx")));
         }
 
         [Fact]
         public void UserControlsBecomeInlineControlsOfTheSite()
         {
-            Assert.Equal("Clock", Scalar("SELECT ControlDisplayName FROM CMS_InlineControl JOIN CMS_InlineControlSite USING (ControlID) WHERE ControlName = 'Clock'"));
-            Assert.True(File.Exists(Target("CMSInlineControls/Clock.ascx")));
+            Assert.Equal("Clock", Rows("SELECT ControlDisplayName FROM CMS_InlineControl JOIN CMS_InlineControlSite USING (ControlID) WHERE ControlName = 'Clock'"));
+            Assert.Equal(Bytes(env.SourceFolder, "CMSControls/Clock.ascx"), Bytes(env.TargetFolder, "CMSInlineControls/Clock.ascx"));
         }
 
         [Fact]
-        public void NewDocumentTypeGetsTableIconPermissionsSiteAndQueries()
+        public void NewDocumentTypesGetTableIconPermissionsSiteAndQueries()
         {
             DataRow ci = env.Target("SELECT * FROM CMS_Class WHERE ClassName = 'custom.article'").Rows[0];
-            Assert.True((bool)ci["ClassIsDocumentType"] && (bool)ci["ClassIsCoupledClass"] && (bool)ci["ClassUsesVersioning"]);
-            Assert.Equal("~/CMSDesk/Content/article.aspx", ci["ClassEditingPageURL"]);
-            Assert.Equal(new[] { "ArticleID", "ArticleTitle", "ArticleText", "ArticleImage", "ArticleDate" }, Columns("CUSTOM_Article"));
+            Assert.Equal("True True True ~/CMSDesk/Content/article.aspx", ci["ClassIsDocumentType"] + " " + ci["ClassIsCoupledClass"] + " " + ci["ClassUsesVersioning"] + " " + ci["ClassEditingPageURL"]);
+            Assert.Equal("ArticleID,ArticleTitle,ArticleText,ArticleImage,ArticleDate", Rows("SELECT name FROM pragma_table_info('CUSTOM_Article')"));
             Assert.Contains("<xs:field xpath=\"ArticleID\"", (string)ci["ClassXmlSchema"]);
-            Assert.Equal(File.ReadAllBytes(Path.Combine(env.SourceFolder, "CMSDesk/Design/Icons/custom.article.gif")), File.ReadAllBytes(Target("App_Themes/Default/Images/CMSDesk/Icons/custom_article.gif")));
-            Assert.True(Convert.ToInt32(Scalar("SELECT COUNT(*) FROM CMS_Permission WHERE ClassID = @p0", ci["ClassID"])) > 0);
-            Assert.Equal(2L, Scalar("SELECT COUNT(*) FROM CMS_ClassSite JOIN CMS_Class USING (ClassID) WHERE ClassName LIKE 'custom.%'"));
+            Assert.NotEqual("0", Rows("SELECT COUNT(*) FROM CMS_Permission WHERE ClassID = @p0", ci["ClassID"]));
+            Assert.Equal("custom.article,custom.folder", Rows("SELECT ClassName FROM CMS_ClassSite JOIN CMS_Class USING (ClassID) JOIN CMS_Site USING (SiteID) WHERE SiteName = 'testsite' AND ClassName LIKE 'custom.%' ORDER BY 1"));
+            string icons = Path.Combine(env.TargetFolder, "App_Themes/Default/Images/CMSDesk/Icons");
+            Assert.Equal(Bytes(env.SourceFolder, "CMSDesk/Design/Icons/custom.article.gif"), Bytes(icons, "custom_article.gif"));
+            // A type without a table: the default container icon, no table queries
+            Assert.Equal(Bytes(icons, "defaultcontainer.gif"), Bytes(icons, "custom_folder.gif"));
+            Assert.Equal("searchtree,selectdocuments,selectversions", Rows("SELECT QueryName FROM CMS_Query JOIN CMS_Class ON QueryClassID = ClassID WHERE ClassName = 'custom.folder' ORDER BY 1"));
 
-            // Generated queries are SQL that the target runs (those without parameters are tried)
+            // Default queries are SQL that the target runs (those without parameters are tried)
             DataTable queries = env.Target("SELECT QueryName, QueryText FROM CMS_Query WHERE QueryClassID = @p0 ORDER BY QueryName", ci["ClassID"]);
-            Assert.Equal(new[] { "delete", "insert", "select", "selectall", "selectdocuments", "selectlatest", "selectversions", "searchtree", "update" }.OrderBy(q => q), queries.Rows.Cast<DataRow>().Select(r => (string)r["QueryName"]));
-            foreach (DataRow q in queries.Rows.Cast<DataRow>().Where(r => !((string)r["QueryText"]).Contains("@")))
+            Assert.Equal("delete,insert,searchtree,select,selectall,selectdocuments,selectlatest,selectversions,update", string.Join(",", queries.Rows.Cast<DataRow>().Select(r => r[0])));
+            foreach (DataRow q in queries.Rows.Cast<DataRow>().Where(r => !((string)r[1]).Contains("@")))
             {
-                env.Target((string)q["QueryText"]);
+                env.Target((string)q[1]);
             }
-
-            // A type without a table: no table queries, the default container icon
-            Assert.Equal(3L, Scalar("SELECT COUNT(*) FROM CMS_Query JOIN CMS_Class ON QueryClassID = ClassID WHERE ClassName = 'custom.folder'"));
-            Assert.Equal(File.ReadAllBytes(Target("App_Themes/Default/Images/CMSDesk/Icons/defaultcontainer.gif")), File.ReadAllBytes(Target("App_Themes/Default/Images/CMSDesk/Icons/custom_folder.gif")));
         }
 
         [Fact]
         public void MenuItemAndFileTypesAreCombinedWithTheSourceForms()
         {
-            Assert.Contains("MenuItemTeaser", Columns("CMS_MenuItem"));
-            Assert.DoesNotContain("MenuItemCaption", Columns("CMS_MenuItem"));
-            Assert.Contains("FileDescription", Columns("CMS_File"));
-            Assert.Equal("MenuItemName", Scalar("SELECT ClassNodeNameSource FROM CMS_Class WHERE ClassName = 'cms.menuitem'"));
-            Assert.Contains("MenuItemTeaser", (string)Scalar("SELECT ClassFormDefinition FROM CMS_Class WHERE ClassName = 'cms.menuitem'"));
+            // Excluded columns (MenuItemCaption) stay out
+            Assert.Equal("MenuItemTeaser", Rows("SELECT name FROM pragma_table_info('CMS_MenuItem') WHERE name IN ('MenuItemTeaser', 'MenuItemCaption')"));
+            Assert.Contains("FileDescription", Rows("SELECT name FROM pragma_table_info('CMS_File')"));
+            DataRow ci = env.Target("SELECT * FROM CMS_Class WHERE ClassName = 'cms.menuitem'").Rows[0];
+            Assert.Equal("MenuItemName", ci["ClassNodeNameSource"]);
+            Assert.Contains("MenuItemTeaser", (string)ci["ClassFormDefinition"]);
         }
 
         [Fact]
         public void TransformationsOfBothKindsBelongToTheirType()
         {
-            DataTable dt = env.Target("SELECT TransformationName, TransformationType, TransformationCode FROM CMS_Transformation JOIN CMS_Class ON TransformationClassID = ClassID WHERE ClassName = 'custom.article' ORDER BY TransformationName");
-            Assert.Equal(new object[] { "preview", "ascx" }, dt.Rows[0].ItemArray.Take(2));
-            Assert.Equal(new object[] { "rss", "xslt" }, dt.Rows[1].ItemArray.Take(2));
-            Assert.Contains("Eval(\"ArticleTitle\")", (string)dt.Rows[0]["TransformationCode"]);
+            Assert.Equal("preview ascx <h2><%# Eval(\"ArticleTitle\") %></h2>\n,rss xslt", Rows("SELECT TransformationName || ' ' || TransformationType || CASE TransformationType WHEN 'ascx' THEN ' ' || TransformationCode ELSE '' END FROM CMS_Transformation JOIN CMS_Class ON TransformationClassID = ClassID WHERE ClassName = 'custom.article' ORDER BY 1"));
         }
 
         [Fact]
         public void SourceQueriesAreAddedWhereTheTargetLacksThem()
         {
             string sql = "SELECT QueryText FROM CMS_Query JOIN CMS_Class ON QueryClassID = ClassID WHERE ClassName = 'custom.article' AND QueryName = @p0";
-            Assert.Equal("SELECT * FROM CUSTOM_Article ORDER BY ArticleDate DESC", Scalar(sql, "selectlatest"));
-            Assert.Equal("SELECT * FROM [CUSTOM_Article]", Scalar(sql, "selectall"));
+            Assert.Equal("SELECT * FROM CUSTOM_Article ORDER BY ArticleDate DESC", Rows(sql, "selectlatest"));
+            Assert.Equal("SELECT * FROM [CUSTOM_Article]", Rows(sql, "selectall"));
         }
 
         [Fact]
         public void AllowedChildClassesAreCarried()
         {
-            DataTable dt = env.Target("SELECT p.ClassName || '>' || c.ClassName FROM CMS_AllowedChildClass JOIN CMS_Class p ON ParentClassID = p.ClassID JOIN CMS_Class c ON ChildClassID = c.ClassID ORDER BY 1");
-            Assert.Equal(new[] { "cms.menuitem>cms.menuitem", "cms.menuitem>custom.article", "cms.root>cms.menuitem", "custom.folder>cms.file" }, dt.Rows.Cast<DataRow>().Select(r => ((string)r[0]).ToLower()));
+            Assert.Equal("cms.menuitem>cms.menuitem,cms.menuitem>custom.article,cms.root>cms.menuitem,custom.folder>cms.file",
+                Rows("SELECT lower(p.ClassName || '>' || c.ClassName) FROM CMS_AllowedChildClass JOIN CMS_Class p ON ParentClassID = p.ClassID JOIN CMS_Class c ON ChildClassID = c.ClassID ORDER BY 1"));
         }
 
         [Fact]
@@ -122,7 +110,6 @@ namespace MigrationToolkit.Tests
             Assert.Equal(File.ReadAllText(Path.Combine(env.SourceFolder, "main.css")), css["StylesheetText"]);
             Assert.Equal(css["StylesheetID"], css["SiteDefaultStylesheetID"]);
         }
-
     }
 
 
@@ -135,17 +122,15 @@ namespace MigrationToolkit.Tests
             using (TestEnvironment e = new TestEnvironment())
             {
                 SqlHelperClass.GetConnection().ExecuteNonQuery("CREATE TABLE CUSTOM_Article (X INTEGER)", null);
-                string meta = Path.Combine(e.SourceFolder, "CMSDesk/Metadata/custom/broken");
-                Directory.CreateDirectory(meta);
+                string meta = Directory.CreateDirectory(Path.Combine(e.SourceFolder, "CMSDesk/Metadata/custom/broken")).FullName;
                 File.WriteAllText(Path.Combine(meta, "settings.config"), "<settings><add key=\"tablename\" value=\"CUSTOM_Broken\" /></settings>");
-                e.ExecuteSource("INSERT INTO CMS_Class VALUES (6, 'CMS.ACL', 'ACL page', 0, 0, NULL); INSERT INTO CMS_Class VALUES (7, 'custom.broken', 'Broken', 1, 0, NULL)");
+                e.ExecuteSource("INSERT INTO CMS_Class VALUES (6, 'CMS.ACL', 'ACL page', 0, 0, NULL), (7, 'custom.broken', 'Broken', 1, 0, NULL)");
 
-                Exception ex = Assert.ThrowsAny<Exception>(() => e.Migrate());
-                Assert.Contains("Missing XML form definition for document type 'custom.broken'", ex.Message);
+                Assert.Contains("Missing XML form definition for document type 'custom.broken'", Assert.ThrowsAny<Exception>(() => e.Migrate()).Message);
+                // The table name is taken: the type gets a unique one; a non-document class name gets "Doc"
                 Assert.Equal("custom_article_1", e.Target("SELECT ClassTableName FROM CMS_Class WHERE ClassName = 'custom.article'").Rows[0][0]);
-                Assert.Contains("ArticleTitle", e.Target("PRAGMA table_info(custom_article_1)").Rows.Cast<DataRow>().Select(r => (string)r["name"]));
-                Assert.Equal(true, e.Target("SELECT ClassIsDocumentType FROM CMS_Class WHERE ClassName = 'CMS.ACLDoc'").Rows[0][0]);
-                Assert.Equal(false, e.Target("SELECT ClassIsDocumentType FROM CMS_Class WHERE ClassName = 'CMS.ACL'").Rows[0][0]);
+                Assert.Equal(1L, e.Target("SELECT COUNT(*) FROM pragma_table_info('custom_article_1') WHERE name = 'ArticleTitle'").Rows[0][0]);
+                Assert.Equal("True False", string.Join(" ", e.Target("SELECT ClassIsDocumentType FROM CMS_Class WHERE ClassName IN ('CMS.ACLDoc', 'CMS.ACL') ORDER BY ClassName DESC").Rows.Cast<DataRow>().Select(r => r[0])));
             }
         }
     }
