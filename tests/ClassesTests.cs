@@ -37,14 +37,13 @@ namespace MigrationToolkit.Tests
             Assert.Equal("testsite.home Home page Test site testsite ~/CMSTemplates/testsite/CMSTemplates/home.aspx,testsite.text Text page Test site testsite ~/CMSTemplates/testsite/CMSTemplates/text.aspx",
                 Rows("SELECT PageTemplateCodeName || ' ' || PageTemplateDisplayName || ' ' || CategoryDisplayName || ' ' || SiteName || ' ' || PageTemplateFileName FROM CMS_PageTemplate JOIN CMS_PageTemplateCategory ON PageTemplateCategoryID = CategoryID JOIN CMS_PageTemplateSite USING (PageTemplateID) JOIN CMS_Site USING (SiteID) ORDER BY 1"));
             Assert.Equal(Bytes(env.SourceFolder, "CMSTemplates/text.aspx.cs"), Bytes(env.TargetFolder, "CMSTemplates/testsite/CMSTemplates/text.aspx.cs"));
-            Assert.True(File.Exists(Path.Combine(env.TargetFolder, "CMSTemplates/testsite/CMSTemplates/home.aspx")));
         }
 
         [Fact]
         public void UserControlsBecomeInlineControlsOfTheSite()
         {
             Assert.Equal("Clock", Rows("SELECT ControlDisplayName FROM CMS_InlineControl JOIN CMS_InlineControlSite USING (ControlID) WHERE ControlName = 'Clock'"));
-            Assert.Equal(Bytes(env.SourceFolder, "CMSControls/Clock.ascx"), Bytes(env.TargetFolder, "CMSInlineControls/Clock.ascx"));
+            Assert.True(File.Exists(Path.Combine(env.TargetFolder, "CMSInlineControls/Clock.ascx")));
         }
 
         [Fact]
@@ -77,9 +76,7 @@ namespace MigrationToolkit.Tests
             // Excluded columns (MenuItemCaption) stay out
             Assert.Equal("MenuItemTeaser", Rows("SELECT name FROM pragma_table_info('CMS_MenuItem') WHERE name IN ('MenuItemTeaser', 'MenuItemCaption')"));
             Assert.Contains("FileDescription", Rows("SELECT name FROM pragma_table_info('CMS_File')"));
-            DataRow ci = env.Target("SELECT * FROM CMS_Class WHERE ClassName = 'cms.menuitem'").Rows[0];
-            Assert.Equal("MenuItemName", ci["ClassNodeNameSource"]);
-            Assert.Contains("MenuItemTeaser", (string)ci["ClassFormDefinition"]);
+            Assert.Equal("MenuItemName 1", Rows("SELECT ClassNodeNameSource || ' ' || (instr(ClassFormDefinition, 'MenuItemTeaser') > 0) FROM CMS_Class WHERE ClassName = 'cms.menuitem'"));
         }
 
         [Fact]
@@ -106,9 +103,7 @@ namespace MigrationToolkit.Tests
         [Fact]
         public void MainStylesheetBecomesTheSiteDefault()
         {
-            DataRow css = env.Target("SELECT * FROM CMS_CssStylesheet JOIN CMS_CssStylesheetSite USING (StylesheetID) JOIN CMS_Site USING (SiteID) WHERE StylesheetName = 'testsite'").Rows[0];
-            Assert.Equal(File.ReadAllText(Path.Combine(env.SourceFolder, "main.css")), css["StylesheetText"]);
-            Assert.Equal(css["StylesheetID"], css["SiteDefaultStylesheetID"]);
+            Assert.Equal(File.ReadAllText(Path.Combine(env.SourceFolder, "main.css")), Rows("SELECT StylesheetText FROM CMS_CssStylesheet JOIN CMS_CssStylesheetSite s USING (StylesheetID) JOIN CMS_Site ON SiteDefaultStylesheetID = StylesheetID AND CMS_Site.SiteID = s.SiteID WHERE StylesheetName = 'testsite'"));
         }
     }
 

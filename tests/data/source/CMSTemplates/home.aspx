@@ -1,2 +1,1 @@
-<%@ Page Language="C#" CodeFile="home.aspx.cs" Inherits="home" %>
-<html><body><form runat="server"></form></body></html>
+<%@ Page CodeFile="home.aspx.cs" Inherits="home" %>

@@ -1,2 +1,1 @@
-<%@ Page Language="C#" CodeFile="text.aspx.cs" Inherits="text" %>
-<html><body><form runat="server"></form></body></html>
+<%@ Page CodeFile="text.aspx.cs" Inherits="text" %>
