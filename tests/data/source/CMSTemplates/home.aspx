@@ -1,0 +1,1 @@
+<%@ Page CodeFile="home.aspx.cs" Inherits="home" %>

@@ -1,0 +1,1 @@
+<%@ Page CodeFile="text.aspx.cs" Inherits="text" %>
