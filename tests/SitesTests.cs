@@ -25,6 +25,9 @@ namespace MigrationToolkit.Tests
                 SetText(step, "txtSourceFolder", env.SourceFolder);
                 SetText(step, "txtTargetFolder", env.TargetFolder);
                 SqlHelperClass.ConnectionString = null;
+                // Checked first, so that a fault fails here instead of showing FinishStep's message box
+                Assert.True(DirectoryHelper.CheckPermissions(env.SourceFolder, true, false, false, false));
+                Assert.True(DirectoryHelper.CheckPermissions(env.TargetFolder, true, true, true, true));
 
                 Assert.True(step.FinishStep());
                 Assert.Equal("Data Source=" + Path.Combine(env.TargetFolder, "App_Data", "CMS.db"), SqlHelperClass.ConnectionString);
