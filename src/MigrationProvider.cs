@@ -1987,7 +1987,7 @@ namespace MigrationToolkit
                     }
 
                     // Setup published step order
-                    WorkflowStepInfo wsiPub = WorkflowInfoProvider.GetArchivedStep(wi.WorkflowID);
+                    WorkflowStepInfo wsiPub = WorkflowInfoProvider.GetPublishedStep(wi.WorkflowID);
                     if (wsiPub != null)
                     {
                         wsiPub.StepOrder = i - 1;

@@ -1,10 +1,12 @@
-// Stand-in for the CMS.ExtendedControls namespace of the CMS 3.0 API.
+// Stand-in for the CMS.ExtendedControls namespace of the CMS 3.0 API (only the date picker's
+// "no date" value).
 using System;
-using System.Collections;
-using System.Data;
 
 namespace CMS.ExtendedControls
 {
-    public class DateTimePicker { }
-
+    public class DateTimePicker
+    {
+        /// <summary>The value of a date that is not set.</summary>
+        public static readonly DateTime NOT_SELECTED = DateTime.MinValue;
+    }
 }
