@@ -28,7 +28,7 @@ namespace CMS.CMSHelper
                     ConnectionStringSettings cs = ConfigurationManager.ConnectionStrings["CMSConnectionString"];
                     SqlHelperClass.ConnectionString = (cs != null) ? cs.ConnectionString : null;
                 }
-                return InfoStore.Get<SiteInfo>("SiteDomainName = @p0 COLLATE NOCASE AND SiteStatus = @p1", HttpContext.Current.Request.Url.Host, SiteInfoProvider.SITE_RUNNING);
+                return InfoStore.Get<SiteInfo>("SiteDomainName = @p0 COLLATE NOCASE AND SiteStatus = @p1", HttpContext.Current.Request.Url.Host, "RUNNING");
             }
         }
 

@@ -84,10 +84,10 @@ namespace CMS.ImportExport
             {
                 site = new SiteInfo();
                 site.SiteName = settings.NewSiteName;
-                site.SiteStatus = SiteInfoProvider.SITE_STOPPED;
+                site.SetValue("SiteStatus", "STOPPED");
             }
-            site.SiteDisplayName = settings.NewSiteDisplayName;
-            site.SiteDomainName = settings.NewSiteDomain;
+            site.SetValue("SiteDisplayName", settings.NewSiteDisplayName);
+            site.SetValue("SiteDomainName", settings.NewSiteDomain);
             SiteInfoProvider.SetSiteInfo(site);
             Log("Site '" + site.SiteName + "' saved.");
 

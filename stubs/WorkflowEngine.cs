@@ -203,10 +203,10 @@ namespace CMS.WorkflowEngine
             {
                 throw new NotSupportedException("[DocumentHelper.DeleteDocument]: Deleting one culture is not supported.");
             }
-            string where = "NodeSiteID = @p0 AND substr(NodeAliasPath, 1, length(@p1)) = @p1";
-            if (node.NodeAliasPath != "/")
+            string where = "NodeSiteID = @p0 AND (NodeID = @p2 OR substr(NodeAliasPath, 1, length(@p1)) = @p1)";
+            if (node.NodeAliasPath == "/")
             {
-                where = "NodeSiteID = @p0 AND (NodeID = @p2 OR substr(NodeAliasPath, 1, length(@p1)) = @p1)";
+                where = "NodeSiteID = @p0 AND NodeID <> @p2";
             }
             DeleteNodes(where, destroyHistory, node.NodeSiteID, node.NodeAliasPath.TrimEnd('/') + "/", node.NodeID);
         }
