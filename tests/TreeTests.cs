@@ -2,8 +2,12 @@
 // GetFile page of the migrated site (issues 4, 5, 7 and 9).
 using System;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 
 using Xunit;
 
@@ -80,8 +84,7 @@ namespace MigrationToolkit.Tests
         [Fact]
         public void FilesBecomeAttachmentsThatSelectorsAndVersionsPointAt()
         {
-            DataRow logo = Doc("/home/logo.png");
-            DataRow att = env.Target("SELECT * FROM CMS_Attachment JOIN CMS_File ON FileAttachment = AttachmentGUID WHERE AttachmentDocumentID = @p0", logo["DocumentID"]).Rows.Cast<DataRow>().Single();
+            DataRow logo = Doc("/home/logo.png"), att = env.Target("SELECT * FROM CMS_Attachment JOIN CMS_File ON FileAttachment = AttachmentGUID WHERE AttachmentDocumentID = @p0", logo["DocumentID"]).Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { ".png", 3L, 2L, 73 }, new[] { att["AttachmentExtension"], att["AttachmentImageWidth"], att["AttachmentImageHeight"], ((byte[])att["AttachmentBinary"]).Length });
             Assert.Equal("Read me.\n", System.Text.Encoding.ASCII.GetString((byte[])Scalar("SELECT AttachmentBinary FROM CMS_Attachment WHERE AttachmentDocumentID = @p0", Doc("/home/readme.txt")["DocumentID"])));
             Assert.Equal(logo["NodeGUID"].ToString(), Scalar("SELECT ArticleImage FROM CUSTOM_Article"));
@@ -116,8 +119,7 @@ namespace MigrationToolkit.Tests
         public void WorkflowEndsWithPublishedAndArchivedWithoutTwins()
         {
             Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM CMS_Workflow"));
-            string steps = string.Join(",", env.Target("SELECT StepName FROM CMS_WorkflowStep ORDER BY StepOrder").Rows.Cast<DataRow>().Select(r => r[0]));
-            Assert.Equal("edit,review,published,archived", steps);
+            Assert.Equal("edit,review,published,archived", string.Join(",", env.Target("SELECT StepName FROM CMS_WorkflowStep ORDER BY StepOrder").Rows.Cast<DataRow>().Select(r => r[0])));
             Assert.Equal("sales", Scalar("SELECT RoleName FROM CMS_WorkflowStepRoles JOIN CMS_Role USING (RoleID) JOIN CMS_WorkflowStep USING (StepID) WHERE StepName = 'review'"));
         }
 
@@ -131,7 +133,8 @@ namespace MigrationToolkit.Tests
     }
 
 
-    public class TreeFailureTests
+    /// <summary>Runs of their own: a failing document, the GetFile page.</summary>
+    public class TreeRunTests
     {
         [Fact]
         public void FailingDocumentLeavesNothingAndCanBeSkipped()
@@ -142,12 +145,78 @@ namespace MigrationToolkit.Tests
                 env.ExecuteSource("UPDATE CMS_File SET FileBinary = X'00' WHERE FileID = 1");
                 Assert.False(env.Provider.MigrateSite());
                 Assert.Equal("/home/logo.png", env.Provider.LastObject);
-                string count = "SELECT (SELECT COUNT(*) FROM CMS_Tree WHERE NodeAliasPath = '/home/logo.png') + (SELECT COUNT(*) FROM CMS_File) + (SELECT COUNT(*) FROM CMS_Attachment)";
-                Assert.Equal(0L, env.Target(count).Rows[0][0]);
+                Assert.Equal(0L, env.Target("SELECT (SELECT COUNT(*) FROM CMS_Tree WHERE NodeAliasPath = '/home/logo.png') + (SELECT COUNT(*) FROM CMS_File) + (SELECT COUNT(*) FROM CMS_Attachment)").Rows[0][0]);
 
-                // Skipping it goes on with the next document
                 Assert.True(env.Provider.ContinueMigration(true));
                 Assert.Equal(new object[] { "/home/readme.txt" }, env.Target("SELECT NodeAliasPath FROM CMS_Tree WHERE NodeAliasPath IN ('/home/logo.png', '/home/readme.txt')").Rows.Cast<DataRow>().Select(r => r[0]));
+            }
+        }
+
+        private static int FreePort()
+        {
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        private static string Get(int port, string query)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/GetFile.aspx?" + query);
+            request.Host = "localhost";
+            request.AllowAutoRedirect = false;
+            try
+            {
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                {
+                    return (int)response.StatusCode + " " + response.Headers["Location"];
+                }
+            }
+            catch (WebException e) when (e.Response != null)
+            {
+                return ((int)((HttpWebResponse)e.Response).StatusCode).ToString();
+            }
+        }
+
+        [Fact]
+        public void OldFileLinksRedirectThroughNginxAndFastCgi()
+        {
+            using (TestEnvironment env = new TestEnvironment())
+            {
+                env.Migrate();
+                // The site: the migrated target with the page, its code file and the stand-in in bin/
+                string site = env.TargetFolder, dir = env.Folder, conf = Path.Combine(dir, "nginx.conf");
+                File.Copy(Path.Combine(TestEnvironment.RepoRoot, "src", "GetFile.aspx"), Path.Combine(site, "GetFile.aspx"));
+                File.Copy(Path.Combine(TestEnvironment.RepoRoot, "src", "GetFile.aspx.cs"), Path.Combine(site, "GetFile.aspx.cs"));
+                Directory.CreateDirectory(Path.Combine(site, "bin"));
+                File.Copy(typeof(CMS.TreeEngine.TreeNode).Assembly.Location, Path.Combine(site, "bin", "CMS.Stubs.dll"));
+
+                int web = FreePort(), fcgi = FreePort();
+                File.WriteAllText(conf, "daemon off; master_process off; pid " + dir + "/nginx.pid; events { } http { access_log off; client_body_temp_path " + dir +
+                    "; fastcgi_temp_path " + dir + "; proxy_temp_path " + dir + "; uwsgi_temp_path " + dir + "; scgi_temp_path " + dir + "; server { listen 127.0.0.1:" + web +
+                    "; root " + site + "; location / { include /etc/nginx/fastcgi_params; fastcgi_param SCRIPT_FILENAME $document_root$fastcgi_script_name; fastcgi_param PATH_INFO \"\"; fastcgi_pass 127.0.0.1:" + fcgi + "; } } }");
+                Process mono = Process.Start(new ProcessStartInfo("mono", "/usr/lib/mono/4.5/fastcgi-mono-server4.exe /applications=/:" + site + " /socket=tcp:127.0.0.1:" + fcgi) { UseShellExecute = false, RedirectStandardOutput = true });
+                Process nginx = Process.Start(new ProcessStartInfo("nginx", "-e " + dir + "/error.log -c " + conf) { UseShellExecute = false });
+                try
+                {
+                    string first = "502", guid = env.Target("SELECT NodeGUID FROM CMS_Tree WHERE NodeAliasPath = '/home/logo.png'").Rows[0][0].ToString();
+                    for (int i = 0; (i < 60) && (first == "502"); i++, Thread.Sleep(500))
+                    {
+                        first = Get(web, "aliasPath=/home/logo.png&width=200");
+                    }
+                    Assert.Equal("302 /CMSPages/GetFile.aspx?nodeGuid=" + guid + "&width=200", first);
+                    Assert.Equal("302 /home.aspx", Get(web, "aliasPath=/home&height=10"));
+                    Assert.Equal("302 /sub-page", Get(web, "aliasPath=/home/sub"));
+                    Assert.Equal("302 /", Get(web, "aliasPath=/missing"));
+                }
+                finally
+                {
+                    foreach (Process p in new[] { nginx, mono }.Where(p => !p.HasExited))
+                    {
+                        p.Kill();
+                    }
+                }
             }
         }
     }

@@ -7,9 +7,7 @@ CREATE TABLE CMS_Tree (NodeID INTEGER PRIMARY KEY, AliasPath NVARCHAR(450) NOT N
   CheckedOutVersionHistoryID INTEGER, PublishedVersionHistoryID INTEGER, CheckedOutByUserID INTEGER, CheckedOutWhen DATETIME);
 CREATE VIEW View_CMS_Tree_Joined AS SELECT CMS_Tree.*, CMS_Class.ClassName FROM CMS_Tree INNER JOIN CMS_Class ON CMS_Class.ClassID = CMS_Tree.ClassID;
 CREATE TABLE CMS_MenuItem (MenuItemID INTEGER PRIMARY KEY, MenuItemName NVARCHAR(100), MenuItemCaption NVARCHAR(100), MenuItemTeaser NTEXT,
-  MenuItemJavaScript NVARCHAR(450), MenuItemURL NVARCHAR(450), MenuItemOrder INTEGER, MenuItemType NVARCHAR(50), MenuItemPageTemplate NVARCHAR(450),
-  MenuItemPageTitle NVARCHAR(450), MenuItemPageKeywords NVARCHAR(450), MenuItemPageDescription NVARCHAR(450), MenuItemShowInSiteMap BIT,
-  MenuItemHideInNavigation BIT, MenuItemPageContent NTEXT);
+  MenuItemOrder INTEGER, MenuItemPageTemplate NVARCHAR(450), MenuItemPageTitle NVARCHAR(450), MenuItemShowInSiteMap BIT);
 CREATE TABLE CMS_File (FileID INTEGER PRIMARY KEY, FileName NVARCHAR(100), FileExtension NVARCHAR(10), FileMimeType NVARCHAR(100),
   FileSize INTEGER, FileBinary IMAGE, FileDescription NTEXT);
 CREATE TABLE CUSTOM_Article (ArticleID INTEGER PRIMARY KEY, ArticleTitle NVARCHAR(200), ArticleText NTEXT, ArticleImage NVARCHAR(400), ArticleDate DATETIME);
@@ -31,8 +29,8 @@ INSERT INTO CMS_Tree VALUES
   (5, '/home/article', 2, 1, 4, 1, NULL, 'article', 'Article', NULL, NULL, NULL, '2007-03-05 10:00:00', '2007-01-05 10:00:00', NULL, NULL, NULL, NULL, NULL),
   (6, '/members', 1, NULL, 5, NULL, NULL, 'members', 'Members', NULL, NULL, NULL, '2007-03-06 10:00:00', '2007-01-06 10:00:00', NULL, NULL, NULL, NULL, NULL);
 INSERT INTO CMS_MenuItem VALUES
-  (1, 'Home', 'Home caption', 'Welcome', NULL, NULL, 1, 'page', '~/CMSTemplates/home.aspx', 'Home title', 'home', 'Home page', 1, 0, '<p>Hi</p>'),
-  (2, 'Sub', 'Sub caption', 'Sub teaser', NULL, NULL, 2, 'page', NULL, 'Sub title', NULL, NULL, 0, 1, NULL);
+  (1, 'Home', 'Home caption', 'Welcome', 1, '~/CMSTemplates/home.aspx', 'Home title', 1),
+  (2, 'Sub', 'Sub caption', 'Sub teaser', 2, NULL, 'Sub title', 0);
 INSERT INTO CMS_File VALUES
   (1, 'logo.png', 'png', 'image/png', 73, X'89504e470d0a1a0a0000000d49484452000000030000000208020000001216f14d000000104944415478da63f8cfc000410c70160041d205fb6ff116c70000000049454e44ae426082', 'Logo'),
   (2, 'readme.txt', 'txt', 'text/plain', 9, NULL, NULL);
