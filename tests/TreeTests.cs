@@ -152,6 +152,22 @@ namespace MigrationToolkit.Tests
             }
         }
 
+        [Fact]
+        public void MultilingualSourceGivesOneNodeWithBothCultures()
+        {
+            using (TestEnvironment env = new TestEnvironment())
+            {
+                string config = Path.Combine(env.SourceFolder, "web.config");
+                File.WriteAllText(config, File.ReadAllText(config).Replace("\"CMSUseMultilingualSupport\" value=\"false\"", "\"CMSUseMultilingualSupport\" value=\"true\""));
+                env.ExecuteSource("UPDATE CMS_Tree SET AliasPath = '/en-us' || AliasPath, NodeLevel = NodeLevel + 1; INSERT INTO CMS_MenuItem (MenuItemID, MenuItemName) VALUES (3, 'Domu');" +
+                    "INSERT INTO CMS_Tree (NodeID, AliasPath, NodeLevel, ClassID, ForeignKeyValue, NodeAlias, NodeName) VALUES (10, '/en-us', 1, 5, NULL, 'en-us', 'English'), (11, '/cs-cz/home', 2, 2, 3, 'home', 'Domu')");
+                Assert.True(env.Provider.LoadConfigs());
+                env.Migrate();
+                Assert.Equal("cs-cz Domu,en-us Home", string.Join(",", env.Target("SELECT DocumentCulture || ' ' || MenuItemName FROM CMS_Tree JOIN CMS_Document ON DocumentNodeID = NodeID JOIN CMS_MenuItem ON MenuItemID = DocumentForeignKeyValue WHERE NodeAliasPath = '/home' ORDER BY 1").Rows.Cast<DataRow>().Select(r => r[0])));
+                Assert.Equal(env.Target("SELECT NodeGUID FROM CMS_Tree WHERE NodeAliasPath = '/home/logo.png'").Rows[0][0].ToString(), env.Target("SELECT ArticleImage FROM CUSTOM_Article").Rows[0][0]);
+            }
+        }
+
         private static int FreePort()
         {
             TcpListener l = new TcpListener(IPAddress.Loopback, 0);
