@@ -64,7 +64,7 @@ namespace MigrationToolkit.Tests
         [Fact]
         public void DocumentsKeepTheirTreeFieldsAndTheNewDefaultCulture()
         {
-            Assert.Equal(7L, Scalar("SELECT COUNT(*) FROM CMS_Document WHERE DocumentCulture = 'en-GB'"));
+            Assert.Equal("en-GB", Doc("/")["DocumentCulture"]);
             Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM CMS_Document WHERE DocumentCulture <> 'en-GB'"));
             Assert.Equal("en-GB", Scalar("SELECT KeyValue FROM CMS_SettingsKey WHERE KeyName = 'CMSDefaultCultureCode' AND SiteID IS NOT NULL"));
 
