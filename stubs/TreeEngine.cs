@@ -10,7 +10,6 @@ using System.Text;
 
 using CMS.DataEngine;
 using CMS.GlobalHelper;
-using CMS.IDataConnectionLibrary;
 using CMS.SettingsProvider;
 using CMS.SiteProvider;
 
@@ -146,7 +145,7 @@ namespace CMS.TreeEngine
             string from = JOIN;
             if (mCoupledTable != null)
             {
-                mCoupledKey = mCoupledKey ?? PrimaryKey(mCoupledTable);
+                mCoupledKey = mCoupledKey ?? TableManager.GetPrimaryKey(mCoupledTable);
                 from += " LEFT OUTER JOIN " + mCoupledTable + " ON " + mCoupledTable + "." + mCoupledKey + " = DocumentForeignKeyValue";
             }
             mData = InfoStore.Select(from, "DocumentID = @p0", null, documentId);
@@ -157,21 +156,6 @@ namespace CMS.TreeEngine
             {
                 table.Rows.Add(table.NewRow());
             }
-        }
-
-
-        /// <summary>Name of the primary key column of the table.</summary>
-        internal static string PrimaryKey(string table)
-        {
-            DataSet ds = InfoStore.Connection.ExecuteQuery("PRAGMA table_info(" + table + ")", null, QueryTypeEnum.SQLQuery);
-            foreach (DataRow dr in ds.Tables[0].Rows)
-            {
-                if (ValidationHelper.GetInteger(dr["pk"], 0) > 0)
-                {
-                    return (string)dr["name"];
-                }
-            }
-            throw new Exception("[TreeNode]: Table '" + table + "' has no primary key.");
         }
 
 

@@ -233,7 +233,7 @@ namespace CMS.WorkflowEngine
             {
                 string table = (string)dr["ClassTableName"];
                 classValues[values.Length] = dr["ClassID"];
-                InfoStore.Execute("DELETE FROM " + table + " WHERE " + TreeNode.PrimaryKey(table) + " IN (SELECT DocumentForeignKeyValue FROM CMS_Document INNER JOIN CMS_Tree ON NodeID = DocumentNodeID WHERE NodeClassID = " + classParam + " AND " + where + ")", classValues);
+                InfoStore.Execute("DELETE FROM " + table + " WHERE " + TableManager.GetPrimaryKey(table) + " IN (SELECT DocumentForeignKeyValue FROM CMS_Document INNER JOIN CMS_Tree ON NodeID = DocumentNodeID WHERE NodeClassID = " + classParam + " AND " + where + ")", classValues);
             }
 
             InfoStore.Execute("DELETE FROM CMS_Attachment WHERE AttachmentDocumentID IN (" + docs + ")", values);
