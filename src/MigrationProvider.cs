@@ -3263,6 +3263,7 @@ namespace MigrationToolkit
             // Migrate common store settings
             mSite.SiteSendOrderNotificationTo = ValidationHelper.GetString(mSourceSettings.Configuration["COMSalesNotificationToEmail"], "");
             mSite.SiteSendStoreEmailsFrom = ValidationHelper.GetString(mSourceSettings.Configuration["COMSalesNotificationFromEmail"], "");
+            SiteInfoProvider.SetSiteInfo(mSite);
 
             // Create common currency
             EnsureCurrency();

@@ -13,8 +13,4 @@ namespace CMS.FormEngine
 
     public enum FormFieldControlTypeEnum { }
 
-    public class BizFormInfo { }
-
-    public class BizFormInfoProvider { }
-
 }
