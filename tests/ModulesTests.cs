@@ -92,14 +92,14 @@ namespace MigrationToolkit.Tests
         public void ECommerceObjectsPointAtTheRightRows()
         {
             DataRow site = Row("SELECT * FROM CMS_Site WHERE SiteName = 'testsite'");
-            Assert.Equal("orders@example.com", site["SiteSendOrderNotificationTo"]);
-            Assert.Equal("store@example.com", site["SiteSendStoreEmailsFrom"]);
+            Assert.Equal("sales@localhost", site["SiteSendOrderNotificationTo"]);
+            Assert.Equal("shop@localhost", site["SiteSendStoreEmailsFrom"]);
 
             DataRow currency = Row("SELECT * FROM COM_Currency WHERE CurrencyIsMain = 1");
             Assert.Equal("EUR", currency["CurrencyCode"]);
-            Assert.Equal(1, Convert.ToInt32(currency["CurrencyRoundTo"]));
+            Assert.Equal(2, Convert.ToInt32(currency["CurrencyRoundTo"]));
             DataRow payment = Row("SELECT * FROM COM_PaymentOption WHERE PaymentOptionSiteID = @p0", SiteId);
-            Assert.Equal("https://pay.example.com/gate.aspx?shop=1&total={%amount%}", payment["PaymentOptionPaymentGateUrl"]);
+            Assert.Equal("https://pay.localhost/pay.aspx?amount={%amount%}", payment["PaymentOptionPaymentGateUrl"]);
             DataRow shipping = Row("SELECT * FROM COM_ShippingOption WHERE ShippingOptionSiteID = @p0", SiteId);
             Assert.Equal(5.5, Convert.ToDouble(shipping["ShippingOptionCharge"]));
 
@@ -133,6 +133,7 @@ namespace MigrationToolkit.Tests
             DataRow nl = Row("SELECT * FROM Newsletter_Newsletter WHERE NewsletterSiteID = @p0", SiteId);
             Assert.Equal("news.weekly", nl["NewsletterName"]);
             Assert.Equal("Weekly news", nl["NewsletterDisplayName"]);
+            Assert.Equal("news@localhost", nl["NewsletterSenderEmail"]);
             Assert.Equal("S", Row("SELECT TemplateType FROM Newsletter_EmailTemplate WHERE TemplateID = @p0", nl["NewsletterSubscriptionTemplateID"])[0]);
             Assert.Equal("U", Row("SELECT TemplateType FROM Newsletter_EmailTemplate WHERE TemplateID = @p0", nl["NewsletterUnsubscriptionTemplateID"])[0]);
             DataRow issue = Row("SELECT * FROM Newsletter_NewsletterIssue");
