@@ -1,5 +1,6 @@
 -- Sample CMS 1.9a source database, part 40: a BizForm with its data table, forums, e-commerce and
--- newsletters (the newsletter documents are rows of the tree, part 30). Users come from part 10.
+-- newsletters. The newsletter and its issue are documents: rows of CMS_Tree (part 30) of two classes
+-- without coupled data here, under a folder (class 5 of part 20). Users come from part 10.
 CREATE TABLE CMS_Form (FormID INTEGER PRIMARY KEY, FormName NVARCHAR(100) NOT NULL, FormDisplayName NVARCHAR(100),
   FormTableName NVARCHAR(100), FormSendToEmail NVARCHAR(400), FormSendFromEmail NVARCHAR(400), FormItems INTEGER,
   FormReportFields NVARCHAR(4000), FormRedirectToUrl NVARCHAR(400), FormDisplayText NVARCHAR(4000), FormClearAfterSave BIT);
@@ -48,6 +49,11 @@ INSERT INTO COM_Address VALUES (1, 1, 'Home', 'Main St 1', '', 'Berlin', '10115'
 INSERT INTO COM_OrderStatus VALUES (1, 'shipped', 'Shipped', 1), (2, 'new', 'New', 0);
 INSERT INTO COM_Order VALUES (1, 2, 2, 2, 1, '2007-04-01 12:00:00', 5.5, 30.5, 4.25, 1);
 INSERT INTO COM_OrderItem VALUES (1, 1, 1, 'Coffee', 2, 10.5), (2, 1, 2, 'Tea', 2.5, 4);
+INSERT INTO CMS_Class VALUES (20, 'CMS.Newsletter', 'Newsletter', 0, 0, NULL), (21, 'CMS.NewsletterIssue', 'Newsletter issue', 0, 0, NULL);
+INSERT INTO CMS_Tree (NodeID, AliasPath, NodeLevel, ParentNodeID, ClassID, ForeignKeyValue, NodeAlias, NodeName, ModifiedWhen, CreatedWhen) VALUES
+  (20, '/news', 1, NULL, 5, NULL, 'news', 'News', '2007-05-01 00:00:00', '2007-05-01 00:00:00'),
+  (21, '/news/weekly', 2, 20, 20, 1, 'weekly', 'Weekly', '2007-05-01 00:00:00', '2007-05-01 00:00:00'),
+  (22, '/news/weekly/issue-1', 3, 21, 21, 1, 'issue-1', 'Issue 1', '2007-05-01 00:00:00', '2007-05-01 00:00:00');
 INSERT INTO Newsletter_Newsletter VALUES (1, 'Weekly news', 'You are subscribed.', 'You are unsubscribed.');
 INSERT INTO Newsletter_NewsletterIssue VALUES (1, 'Issue 1', '<p>Hello readers</p>', 2, 1, '2007-05-01 08:00:00');
 INSERT INTO Newsletter_Subscriber VALUES (1, 'ann@example.com', 'Ann', 'Lee'), (2, 'bob@example.com', 'Bob', 'Ray');
