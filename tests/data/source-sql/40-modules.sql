@@ -1,36 +1,35 @@
--- Sample CMS 1.9a source database, part 40: a BizForm with its data table, forums, e-commerce and
--- newsletters. The newsletter and its issue are documents: rows of CMS_Tree (part 30) of two classes
--- without coupled data here, under a folder (class 5 of part 20). Users come from part 10.
-CREATE TABLE CMS_Form (FormID INTEGER PRIMARY KEY, FormName NVARCHAR(100) NOT NULL, FormDisplayName NVARCHAR(100),
-  FormTableName NVARCHAR(100), FormSendToEmail NVARCHAR(400), FormSendFromEmail NVARCHAR(400), FormItems INTEGER,
-  FormReportFields NVARCHAR(4000), FormRedirectToUrl NVARCHAR(400), FormDisplayText NVARCHAR(4000), FormClearAfterSave BIT);
-CREATE TABLE Form_ContactUs (ContactUsID INTEGER PRIMARY KEY, FullName NVARCHAR(200), Email NVARCHAR(200), Message NTEXT);
-CREATE TABLE CMSForum_ForumGroup (GroupID INTEGER PRIMARY KEY, GroupCodeName NVARCHAR(100), GroupDisplayName NVARCHAR(200), GroupDescription NTEXT);
-CREATE TABLE CMSForum_Forum (ForumID INTEGER PRIMARY KEY, ForumGroupID INTEGER, ForumCodeName NVARCHAR(100), ForumDisplayName NVARCHAR(200),
+-- Sample CMS 1.9a source database, part 40: a BizForm and its data, forums, e-commerce, newsletters.
+-- The newsletter and its issue are documents (CMS_Tree, part 30) of classes without coupled data here.
+CREATE TABLE CMS_Form (FormID INTEGER PRIMARY KEY, FormName NVARCHAR NOT NULL, FormDisplayName NVARCHAR,
+  FormTableName NVARCHAR, FormSendToEmail NVARCHAR, FormSendFromEmail NVARCHAR, FormItems INTEGER,
+  FormReportFields NVARCHAR, FormRedirectToUrl NVARCHAR, FormDisplayText NVARCHAR, FormClearAfterSave BIT);
+CREATE TABLE Form_ContactUs (ContactUsID INTEGER PRIMARY KEY, FullName NVARCHAR, Email NVARCHAR, Message NTEXT);
+CREATE TABLE CMSForum_ForumGroup (GroupID INTEGER PRIMARY KEY, GroupCodeName NVARCHAR, GroupDisplayName NVARCHAR, GroupDescription NTEXT);
+CREATE TABLE CMSForum_Forum (ForumID INTEGER PRIMARY KEY, ForumGroupID INTEGER, ForumCodeName NVARCHAR, ForumDisplayName NVARCHAR,
   ForumDescription NTEXT, ForumOpen BIT, ForumModerated BIT, ForumDisplayEmails BIT, ForumRequireEmail BIT, ForumThreads INTEGER,
-  ForumPosts INTEGER, ForumLastPostTime DATETIME, ForumLastPostUsername NVARCHAR(100));
-CREATE TABLE CMSForum_ForumPost (PostID INTEGER PRIMARY KEY, PostForumID INTEGER, ParentPostID INTEGER, PostSubject NVARCHAR(450),
-  PostText NTEXT, PostTime DATETIME, PostUserName NVARCHAR(200), PostUserEmail NVARCHAR(200), PostApprovedByUserID INTEGER);
-CREATE TABLE COM_Product (ProductID INTEGER PRIMARY KEY, ProductName NVARCHAR(200), ProductCode NVARCHAR(50), ProductPrice FLOAT,
+  ForumPosts INTEGER, ForumLastPostTime DATETIME, ForumLastPostUsername NVARCHAR);
+CREATE TABLE CMSForum_ForumPost (PostID INTEGER PRIMARY KEY, PostForumID INTEGER, ParentPostID INTEGER, PostSubject NVARCHAR,
+  PostText NTEXT, PostTime DATETIME, PostUserName NVARCHAR, PostUserEmail NVARCHAR, PostApprovedByUserID INTEGER);
+CREATE TABLE COM_Product (ProductID INTEGER PRIMARY KEY, ProductName NVARCHAR, ProductCode NVARCHAR, ProductPrice FLOAT,
   ProductIsActive BIT, ProductVATRate FLOAT);
-CREATE TABLE COM_Customer (CustomerID INTEGER PRIMARY KEY, CustomerUserID INTEGER, CustomerCompany NVARCHAR(200), CustomerCompanyID NVARCHAR(50),
-  CustomerFirstName NVARCHAR(100), CustomerLastName NVARCHAR(100), CustomerEmail NVARCHAR(200), CustomerPhone NVARCHAR(50),
-  CustomerFax NVARCHAR(50), CustomerVATID NVARCHAR(50));
-CREATE TABLE COM_Address (AddressID INTEGER PRIMARY KEY, CustomerID INTEGER, AddressName NVARCHAR(200), AddressLine1 NVARCHAR(200),
-  AddressLine2 NVARCHAR(200), AddressCity NVARCHAR(100), AddressZip NVARCHAR(20), DeliveryPhone NVARCHAR(50), AddressCountryID INTEGER);
-CREATE TABLE COM_Country (CountryID INTEGER PRIMARY KEY, CountryName NVARCHAR(200));
-CREATE TABLE COM_OrderStatus (StatusOrderID INTEGER PRIMARY KEY, StatusOrderCodeName NVARCHAR(100), StatusOrderDisplayName NVARCHAR(200),
+CREATE TABLE COM_Customer (CustomerID INTEGER PRIMARY KEY, CustomerUserID INTEGER, CustomerCompany NVARCHAR, CustomerCompanyID NVARCHAR,
+  CustomerFirstName NVARCHAR, CustomerLastName NVARCHAR, CustomerEmail NVARCHAR, CustomerPhone NVARCHAR,
+  CustomerFax NVARCHAR, CustomerVATID NVARCHAR);
+CREATE TABLE COM_Address (AddressID INTEGER PRIMARY KEY, CustomerID INTEGER, AddressName NVARCHAR, AddressLine1 NVARCHAR,
+  AddressLine2 NVARCHAR, AddressCity NVARCHAR, AddressZip NVARCHAR, DeliveryPhone NVARCHAR, AddressCountryID INTEGER);
+CREATE TABLE COM_Country (CountryID INTEGER PRIMARY KEY, CountryName NVARCHAR);
+CREATE TABLE COM_OrderStatus (StatusOrderID INTEGER PRIMARY KEY, StatusOrderCodeName NVARCHAR, StatusOrderDisplayName NVARCHAR,
   StatusOrderIsClosed BIT);
 CREATE TABLE COM_Order (OrderID INTEGER PRIMARY KEY, CustomerID INTEGER, OrderCustomerAddressID INTEGER, OrderShippingAddressID INTEGER,
   OrderStatusID INTEGER, OrderDate DATETIME, TotalShipping FLOAT, TotalPrice FLOAT, TotalVAT FLOAT, CompletedByUserID INTEGER);
-CREATE TABLE COM_OrderItem (OrderItemID INTEGER PRIMARY KEY, OrderID INTEGER, ProductID INTEGER, ProductName NVARCHAR(200), Units FLOAT,
+CREATE TABLE COM_OrderItem (OrderItemID INTEGER PRIMARY KEY, OrderID INTEGER, ProductID INTEGER, ProductName NVARCHAR, Units FLOAT,
   UnitPrice FLOAT);
-CREATE TABLE Newsletter_Newsletter (NewsletterID INTEGER PRIMARY KEY, NewsletterName NVARCHAR(200),
+CREATE TABLE Newsletter_Newsletter (NewsletterID INTEGER PRIMARY KEY, NewsletterName NVARCHAR,
   NewsletterConfirmationText NTEXT, NewsletterUnsubscriptionText NTEXT);
-CREATE TABLE Newsletter_NewsletterIssue (NewsletterIssueID INTEGER PRIMARY KEY, NewsletterSubject NVARCHAR(450), NewsletterBody NTEXT,
+CREATE TABLE Newsletter_NewsletterIssue (NewsletterIssueID INTEGER PRIMARY KEY, NewsletterSubject NVARCHAR, NewsletterBody NTEXT,
   NewsletterSentEmails INTEGER, NewsletterUnsubscriptions INTEGER, NewsletterReleaseDate DATETIME);
-CREATE TABLE Newsletter_Subscriber (SubscriberID INTEGER PRIMARY KEY, SubscriberEmail NVARCHAR(200), SubscriberFirstName NVARCHAR(100),
-  SubscriberLastName NVARCHAR(100));
+CREATE TABLE Newsletter_Subscriber (SubscriberID INTEGER PRIMARY KEY, SubscriberEmail NVARCHAR, SubscriberFirstName NVARCHAR,
+  SubscriberLastName NVARCHAR);
 CREATE TABLE Newsletter_Subscriptions (SubscriberID INTEGER NOT NULL, NewsletterID INTEGER NOT NULL);
 
 INSERT INTO CMS_Form VALUES (1, 'ContactUs', 'Contact us', 'Form_ContactUs', 'sales@example.com', 'web@example.com', 2,
@@ -51,9 +50,9 @@ INSERT INTO COM_Order VALUES (1, 2, 2, 2, 1, '2007-04-01 12:00:00', 5.5, 30.5, 4
 INSERT INTO COM_OrderItem VALUES (1, 1, 1, 'Coffee', 2, 10.5), (2, 1, 2, 'Tea', 2.5, 4);
 INSERT INTO CMS_Class VALUES (20, 'CMS.Newsletter', 'Newsletter', 0, 0, NULL), (21, 'CMS.NewsletterIssue', 'Newsletter issue', 0, 0, NULL);
 INSERT INTO CMS_Tree (NodeID, AliasPath, NodeLevel, ParentNodeID, ClassID, ForeignKeyValue, NodeAlias, NodeName, ModifiedWhen, CreatedWhen) VALUES
-  (20, '/news', 1, NULL, 5, NULL, 'news', 'News', '2007-05-01 00:00:00', '2007-05-01 00:00:00'),
-  (21, '/news/weekly', 2, 20, 20, 1, 'weekly', 'Weekly', '2007-05-01 00:00:00', '2007-05-01 00:00:00'),
-  (22, '/news/weekly/issue-1', 3, 21, 21, 1, 'issue-1', 'Issue 1', '2007-05-01 00:00:00', '2007-05-01 00:00:00');
+  (20, '/news', 1, NULL, 5, NULL, 'news', 'News', '2007-05-01', '2007-05-01'),
+  (21, '/news/weekly', 2, 20, 20, 1, 'weekly', 'Weekly', '2007-05-01', '2007-05-01'),
+  (22, '/news/weekly/issue-1', 3, 21, 21, 1, 'issue-1', 'Issue 1', '2007-05-01', '2007-05-01');
 INSERT INTO Newsletter_Newsletter VALUES (1, 'Weekly news', 'You are subscribed.', 'You are unsubscribed.');
 INSERT INTO Newsletter_NewsletterIssue VALUES (1, 'Issue 1', '<p>Hello readers</p>', 2, 1, '2007-05-01 08:00:00');
 INSERT INTO Newsletter_Subscriber VALUES (1, 'ann@example.com', 'Ann', 'Lee'), (2, 'bob@example.com', 'Bob', 'Ray');
