@@ -11,6 +11,7 @@ using CMS.CMSHelper;
 using CMS.GlobalHelper;
 using CMS.TreeEngine;
 using CMS.ExtendedControls;
+using TreeNode = CMS.TreeEngine.TreeNode;
 
 public partial class GetFile : System.Web.UI.Page
 {

@@ -1232,6 +1232,8 @@ namespace MigrationToolkit
                                 // Class already exist, update table structure
                                 TableManager.UpdateTableBySchema(museClass.ClassTableName, museClass.ClassFormDefinition, excludeColumns);
                             }
+
+                            DataClassInfoProvider.SetDataClass(museClass);
                         }
                     }
 
