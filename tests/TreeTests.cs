@@ -189,9 +189,10 @@ namespace MigrationToolkit.Tests
                     return (int)response.StatusCode + " " + response.Headers["Location"];
                 }
             }
-            catch (WebException e) when (e.Response != null)
+            catch (WebException e)
             {
-                return ((int)((HttpWebResponse)e.Response).StatusCode).ToString();
+                // No answer yet while the server starts: as nginx answers before the page host is up
+                return (e.Response != null) ? ((int)((HttpWebResponse)e.Response).StatusCode).ToString() : "502";
             }
         }
 
@@ -201,19 +202,9 @@ namespace MigrationToolkit.Tests
             using (TestEnvironment env = new TestEnvironment())
             {
                 env.Migrate();
-                // The site: the migrated target with the page, its code file and the stand-in in bin/
-                string site = env.TargetFolder, dir = env.Folder, conf = Path.Combine(dir, "nginx.conf");
-                File.Copy(Path.Combine(TestEnvironment.RepoRoot, "src", "GetFile.aspx"), Path.Combine(site, "GetFile.aspx"));
-                File.Copy(Path.Combine(TestEnvironment.RepoRoot, "src", "GetFile.aspx.cs"), Path.Combine(site, "GetFile.aspx.cs"));
-                Directory.CreateDirectory(Path.Combine(site, "bin"));
-                File.Copy(typeof(CMS.TreeEngine.TreeNode).Assembly.Location, Path.Combine(site, "bin", "CMS.Stubs.dll"));
-
+                // The page served from the migrated target by the README's command
                 int web = FreePort(), fcgi = FreePort();
-                File.WriteAllText(conf, "daemon off; master_process off; pid " + dir + "/nginx.pid; events { } http { access_log off; client_body_temp_path " + dir +
-                    "; fastcgi_temp_path " + dir + "; proxy_temp_path " + dir + "; uwsgi_temp_path " + dir + "; scgi_temp_path " + dir + "; server { listen 127.0.0.1:" + web +
-                    "; root " + site + "; location / { include /etc/nginx/fastcgi_params; fastcgi_param SCRIPT_FILENAME $document_root$fastcgi_script_name; fastcgi_param PATH_INFO \"\"; fastcgi_pass 127.0.0.1:" + fcgi + "; } } }");
-                Process mono = Process.Start(new ProcessStartInfo("mono", "/usr/lib/mono/4.5/fastcgi-mono-server4.exe /applications=/:" + site + " /socket=tcp:127.0.0.1:" + fcgi) { UseShellExecute = false, RedirectStandardOutput = true });
-                Process nginx = Process.Start(new ProcessStartInfo("nginx", "-e " + dir + "/error.log -c " + conf) { UseShellExecute = false });
+                Process server = Process.Start(new ProcessStartInfo("setsid", "bash \"" + Path.Combine(TestEnvironment.RepoRoot, "serve-page.sh") + "\" \"" + env.TargetFolder + "\" " + web + " " + fcgi) { UseShellExecute = false });
                 try
                 {
                     string first = "502", guid = env.Target("SELECT NodeGUID FROM CMS_Tree WHERE NodeAliasPath = '/home/logo.png'").Rows[0][0].ToString();
@@ -228,10 +219,7 @@ namespace MigrationToolkit.Tests
                 }
                 finally
                 {
-                    foreach (Process p in new[] { nginx, mono }.Where(p => !p.HasExited))
-                    {
-                        p.Kill();
-                    }
+                    Process.Start("kill", "-TERM -- -" + server.Id).WaitForExit();
                 }
             }
         }
