@@ -1,6 +1,6 @@
 #!/bin/bash
 # Makes a fresh CMS 3.0 target (the stand-in's blank project) in the given folder: copies
-# stubs/target into it, builds App_Data/CMS.db from stubs/sql/*.sql (in name order) with sqlite3
+# stubs/target into it, builds App_Data/CMS.db from stubs/install.sql with sqlite3
 # and writes the database file's absolute path into the folder's web.config.
 # Usage: bash stubs/new-target.sh <folder>
 set -e
@@ -15,7 +15,7 @@ cp -R "$stubs/target/." "$target/"
 mkdir -p "$target/App_Data"
 db="$target/App_Data/CMS.db"
 rm -f "$db"
-cat "$stubs"/sql/*.sql | sqlite3 -bail "$db"
+sqlite3 -bail "$db" < "$stubs/install.sql"
 escaped="$(printf '%s' "$db" | sed -e 's/&/\&amp;/g' -e 's/"/\&quot;/g' -e 's/</\&lt;/g' -e 's/[\\&|]/\\&/g')"
 sed -i "s|connectionString=\"[^\"]*\"|connectionString=\"Data Source=$escaped\"|" "$target/web.config"
 echo "Fresh target made in $target"

@@ -31,7 +31,7 @@ namespace MigrationToolkit.Tests
 
     /// <summary>
     /// A temporary folder with a sample CMS 1.9a source (tests/data/source, its database built from
-    /// tests/data/source-sql/*.sql) and a fresh target (stubs/new-target.sh), and a provider set up on both.
+    /// tests/data/source.sql) and a fresh target (stubs/new-target.sh), and a provider set up on both.
     /// </summary>
     public class TestEnvironment : IDisposable
     {
@@ -54,17 +54,12 @@ namespace MigrationToolkit.Tests
             string db = Path.Combine(SourceFolder, "App_Data", "source.db");
             Directory.CreateDirectory(Path.GetDirectoryName(db));
             SourceConnectionString = "Data Source=" + db;
-            string[] scripts = Directory.GetFiles(Path.Combine(data, "source-sql"), "*.sql");
-            Array.Sort(scripts, StringComparer.Ordinal);
             using (SqliteConnection conn = new SqliteConnection(SourceConnectionString))
             {
                 conn.Open();
-                foreach (string script in scripts)
+                using (SqliteCommand cmd = new SqliteCommand(File.ReadAllText(Path.Combine(data, "source.sql")), conn))
                 {
-                    using (SqliteCommand cmd = new SqliteCommand(File.ReadAllText(script), conn))
-                    {
-                        cmd.ExecuteNonQuery();
-                    }
+                    cmd.ExecuteNonQuery();
                 }
             }
             string config = Path.Combine(SourceFolder, "web.config");
