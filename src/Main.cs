@@ -264,7 +264,6 @@ namespace MigrationToolkit
             btnNext.Text = step.ButtonNextText;
             btnBack.Enabled = (step.PreviousStep != null);
             btnNext.Enabled = true;
-            btnCancel.Enabled = (step != stepFinish);
             step.Visible = true;
 
             if (step == stepProgress)
@@ -300,7 +299,6 @@ namespace MigrationToolkit
         {
             btnNext.Enabled = false;
             btnBack.Enabled = true;
-            btnCancel.Enabled = true;
         }
 
         #endregion
@@ -357,7 +355,7 @@ namespace MigrationToolkit
         /// </summary>
         private void Main_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (mCloseConfirmed || (mCurrentStep == stepFinish))
+            if (mCloseConfirmed)
             {
                 return;
             }

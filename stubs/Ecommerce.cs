@@ -155,7 +155,6 @@ namespace CMS.Ecommerce
     public class OrderItemInfo : AbstractInfo
     {
         public OrderItemInfo() : base("COM_OrderItem", "OrderItemID", null) { }
-        public int OrderItemID { get { return GetInteger("OrderItemID"); } set { SetValue("OrderItemID", value); } }
         public int OrderItemOrderID { get { return GetInteger("OrderItemOrderID"); } set { SetValue("OrderItemOrderID", value); } }
         public int OrderItemSKUID { get { return GetInteger("OrderItemSKUID"); } set { SetValue("OrderItemSKUID", value); } }
         public string OrderItemSKUName { get { return GetString("OrderItemSKUName"); } set { SetValue("OrderItemSKUName", value); } }

@@ -119,7 +119,7 @@ namespace CMS.GlobalHelper
         }
 
 
-        public static Guid GetGuid(object value, Guid defaultValue)
+        internal static Guid GetGuid(object value, Guid defaultValue)
         {
             if (IsEmpty(value))
             {

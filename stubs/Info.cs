@@ -76,7 +76,7 @@ namespace CMS.SettingsProvider
 
 
     /// <summary>Reads and writes info objects and binding rows in the CMS database.</summary>
-    public static class InfoStore
+    internal static class InfoStore
     {
         internal static IDataConnection Connection
         {

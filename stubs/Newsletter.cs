@@ -42,7 +42,6 @@ namespace CMS.Newsletter
     public class Issue : AbstractInfo
     {
         public Issue() : base("Newsletter_NewsletterIssue", "IssueID", null) { }
-        public int IssueID { get { return GetInteger("IssueID"); } set { SetValue("IssueID", value); } }
         public int IssueNewsletterID { get { return GetInteger("IssueNewsletterID"); } set { SetValue("IssueNewsletterID", value); } }
         public int IssueTemplateID { get { return GetInteger("IssueTemplateID"); } set { SetValue("IssueTemplateID", value); } }
         public string IssueSubject { get { return GetString("IssueSubject"); } set { SetValue("IssueSubject", value); } }

@@ -11,7 +11,6 @@ namespace CMS.SettingsProvider
     {
         public Query() : base("CMS_Query", "QueryID", "QueryName") { }
 
-        public int QueryID { get { return GetInteger("QueryID"); } set { SetValue("QueryID", value); } }
         public string QueryName { get { return GetString("QueryName"); } set { SetValue("QueryName", value); } }
         public int QueryClassId { get { return GetInteger("QueryClassID"); } set { SetValue("QueryClassID", value); } }
         public QueryTypeEnum QueryType { get { return (QueryTypeEnum)GetInteger("QueryTypeID"); } set { SetValue("QueryTypeID", (int)value); } }

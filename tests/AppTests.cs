@@ -88,6 +88,31 @@ namespace MigrationToolkit.Tests
             }
         }
 
+        [Fact]
+        public void WizardRunsFromTheFoldersToTheFinishStep()
+        {
+            using (TestEnvironment env = new TestEnvironment())
+            {
+                Main main = new Main();
+                main.Show();
+                Find(main, "txtSourceFolder").Text = env.SourceFolder;
+                Find(main, "txtTargetFolder").Text = env.TargetFolder;
+                ((Button)Find(main, "btnNext")).PerformClick();
+                Assert.IsType<StepSite>(main.CurrentStep);
+
+                Find(main, "txtDisplayName").Text = "Wizard site";
+                Find(main, "txtCodeName").Text = "wizardsite";
+                ((Button)Find(main, "btnNext")).PerformClick();
+
+                // The run went through and the last step shows; its Next closes the window without asking
+                Assert.Equal(ResHelper.GetString("StepFinish.Label"), main.CurrentStep.StepLabel);
+                Assert.Equal(ResHelper.GetString("Main.Finish"), Find(main, "btnNext").Text);
+                Assert.Equal("RUNNING", env.Target("SELECT SiteStatus FROM CMS_Site WHERE SiteName = 'wizardsite'").Rows[0][0]);
+                ((Button)Find(main, "btnNext")).PerformClick();
+                Assert.True(main.IsDisposed);
+            }
+        }
+
         private static Control Find(Form form, string name)
         {
             return form.Controls.Find(name, true)[0];
