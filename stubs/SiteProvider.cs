@@ -35,8 +35,9 @@ namespace CMS.SiteProvider
 
 
         /// <summary>
-        /// Deletes the site with its roles (and the rows that name them), its bindings (the rows of
-        /// the tables named "...Site" that have a SiteID column) and its settings keys.
+        /// Deletes the site with its objects: the rows of every table whose "...SiteID" column names
+        /// the site (its roles first with the rows that name them, and its BizForms with their
+        /// classes).
         /// </summary>
         public static void DeleteSite(string siteName)
         {
@@ -45,22 +46,24 @@ namespace CMS.SiteProvider
             {
                 return;
             }
-            foreach (string table in TablesWithColumn("RoleID"))
+            foreach (string[] column in TableColumns("%RoleID"))
             {
-                if (table != "CMS_Role")
+                if (column[0] != "CMS_Role")
                 {
-                    InfoStore.Execute("DELETE FROM " + table + " WHERE RoleID IN (SELECT RoleID FROM CMS_Role WHERE SiteID = @p0)", site.SiteID);
+                    InfoStore.Execute("DELETE FROM " + column[0] + " WHERE " + column[1] + " IN (SELECT RoleID FROM CMS_Role WHERE SiteID = @p0)", site.SiteID);
                 }
             }
-            InfoStore.Execute("DELETE FROM CMS_Role WHERE SiteID = @p0", site.SiteID);
-            foreach (string table in TablesWithColumn("SiteID"))
+            foreach (DataRow form in InfoStore.Select("CMS_Form", "FormSiteID = @p0", null, site.SiteID).Tables[0].Rows)
             {
-                if (table.EndsWith("Site", StringComparison.OrdinalIgnoreCase) && (table != "CMS_Site"))
+                CMS.SettingsProvider.DataClassInfoProvider.DeleteDataClass(Convert.ToInt32(form["FormClassID"]));
+            }
+            foreach (string[] column in TableColumns("%SiteID"))
+            {
+                if (column[0] != "CMS_Site")
                 {
-                    InfoStore.Execute("DELETE FROM " + table + " WHERE SiteID = @p0", site.SiteID);
+                    InfoStore.Execute("DELETE FROM " + column[0] + " WHERE " + column[1] + " = @p0", site.SiteID);
                 }
             }
-            InfoStore.Execute("DELETE FROM CMS_SettingsKey WHERE SiteID = @p0", site.SiteID);
             InfoStore.Delete<SiteInfo>(site.SiteID);
         }
 
@@ -78,16 +81,17 @@ namespace CMS.SiteProvider
         }
 
 
-        private static List<string> TablesWithColumn(string column)
+        /// <summary>Table and column name of each column whose name is like the pattern.</summary>
+        private static List<string[]> TableColumns(string pattern)
         {
-            DataSet ds = InfoStore.Connection.ExecuteQuery("SELECT m.name FROM sqlite_master m WHERE m.type = 'table' AND EXISTS (SELECT 1 FROM pragma_table_info(m.name) c WHERE c.name = @p0 COLLATE NOCASE)",
-                InfoStore.Params(new object[] { column }), CMS.IDataConnectionLibrary.QueryTypeEnum.SQLQuery);
-            List<string> tables = new List<string>();
+            DataSet ds = InfoStore.Connection.ExecuteQuery("SELECT m.name, c.name FROM sqlite_master m, pragma_table_info(m.name) c WHERE m.type = 'table' AND c.name LIKE @p0",
+                InfoStore.Params(new object[] { pattern }), CMS.IDataConnectionLibrary.QueryTypeEnum.SQLQuery);
+            List<string[]> columns = new List<string[]>();
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
-                tables.Add((string)dr[0]);
+                columns.Add(new[] { (string)dr[0], (string)dr[1] });
             }
-            return tables;
+            return columns;
         }
     }
 

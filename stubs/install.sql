@@ -1,10 +1,9 @@
 -- Database of a fresh CMS 3.0 install (stand-in): the tables of the stand-in's info objects and the rows a
 -- new install holds. stubs/new-target.sh runs it with sqlite3.
 
--- Target (CMS 3.0) database of a fresh install, part 10: sites, users, roles, cultures, resources,
--- permissions, relationship names, inline controls and settings keys, with the rows a new install
--- holds. Binding tables are named "<object>Site" with a SiteID column (SiteInfoProvider.DeleteSite
--- clears them).
+-- Sites, users, roles, cultures, resources, permissions, relationship names, inline controls and
+-- settings keys, with the rows a new install holds. A site's objects name it in a "...SiteID"
+-- column (SiteInfoProvider.DeleteSite clears them).
 CREATE TABLE CMS_Site (SiteID INTEGER PRIMARY KEY AUTOINCREMENT, SiteName NVARCHAR(100) NOT NULL, SiteDisplayName NVARCHAR(200),
   SiteDomainName NVARCHAR(400), SiteStatus NVARCHAR(20) NOT NULL DEFAULT 'STOPPED', SiteDefaultStylesheetID INTEGER,
   SiteSendOrderNotificationTo NVARCHAR(200), SiteSendStoreEmailsFrom NVARCHAR(200));

@@ -60,6 +60,7 @@ namespace MigrationToolkit.Tests
                 }
                 Assert.Equal(0L, Count(env, "SELECT COUNT(*) FROM CMS_Tree WHERE NodeSiteID = @p0", siteId));
                 Assert.Equal(0L, Count(env, "SELECT COUNT(*) FROM CMS_UserRole WHERE RoleID NOT IN (SELECT RoleID FROM CMS_Role)"));
+                Assert.Equal(0L, Count(env, "SELECT COUNT(*) FROM CMS_Form") + Count(env, "SELECT COUNT(*) FROM COM_PaymentOption") + Count(env, "SELECT COUNT(*) FROM CMS_Class WHERE ClassName LIKE 'BizForm.%'"));
                 Assert.Equal(3L, Count(env, "SELECT COUNT(*) FROM CMS_User"));
             }
         }
