@@ -14,24 +14,11 @@ namespace MigrationToolkit
         private CustomAppSettingsReader mAppSettings = null;
         private Hashtable mConnectionStrings = new Hashtable();
         private CustomConfigReader mConfiguration = null;
-        private string mConfigFile = null;
 
         #endregion
 
 
         #region "Properties"
-
-        /// <summary>
-        /// Full path of the web.config file.
-        /// </summary>
-        public string ConfigFile
-        {
-            get
-            {
-                return mConfigFile;
-            }
-        }
-
 
         /// <summary>
         /// The appSettings section (key => value).
@@ -84,7 +71,6 @@ namespace MigrationToolkit
             {
                 path = path.TrimEnd('\\') + "\\web.config";
             }
-            mConfigFile = path;
 
             mAppSettings = new CustomAppSettingsReader(path);
             mConfiguration = new CustomConfigReader(path);
