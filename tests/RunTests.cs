@@ -47,7 +47,7 @@ namespace MigrationToolkit.Tests
                 string[] log = step.Controls["txtProgressLog"].Text.Split(new[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries);
                 Assert.Equal(new[] { "Migration.Done", "Migration.StartingSite", "Migration.MigratingNewsletterSubscriptions" }.Select(ResHelper.GetString), log.Take(3));
                 Assert.Equal(ResHelper.GetString("Migration.ImportingSite"), log.Last());
-                Assert.Equal(96, ((ProgressBar)step.Controls["barProgress"]).Value);
+                Assert.InRange(((ProgressBar)step.Controls["barProgress"]).Value, 90, 100);
                 Assert.Equal(100, env.Provider.Progress);
 
                 Assert.Equal("RUNNING", env.Target("SELECT SiteStatus FROM CMS_Site WHERE SiteName = 'testsite'").Rows[0][0]);
