@@ -99,12 +99,7 @@ namespace CMS.DataEngine
         {
             List<DataColumn> columns = DataRow.Table.Columns.Cast<DataColumn>()
                 .Where(dc => !dc.ColumnName.Equals(mPrimaryKey, StringComparison.OrdinalIgnoreCase) && (DataRow[dc] != DBNull.Value)).ToList();
-            object[,] parameters = new object[columns.Count, 2];
-            for (int i = 0; i < columns.Count; i++)
-            {
-                parameters[i, 0] = "@p" + i;
-                parameters[i, 1] = DataRow[columns[i]];
-            }
+            object[,] parameters = InfoStore.Params(columns.Select(dc => DataRow[dc]).ToArray());
             string sql = (columns.Count > 0)
                 ? "INSERT INTO [" + mTableName + "] (" + string.Join(", ", columns.Select(dc => "[" + dc.ColumnName + "]")) + ") VALUES (" + string.Join(", ", columns.Select((dc, i) => "@p" + i)) + ")"
                 : "INSERT INTO [" + mTableName + "] DEFAULT VALUES";
