@@ -284,7 +284,10 @@ namespace MigrationToolkit
         public void RaiseOnError(object sender, EventArgs e)
         {
             // Handlers run synchronously on the calling thread before this returns.
-            this.OnError(sender, e);
+            if (this.OnError != null)
+            {
+                this.OnError(sender, e);
+            }
         }
 
 
@@ -295,7 +298,10 @@ namespace MigrationToolkit
         /// <param name="e">Event parameters</param>
         public void RaiseOnSuccess(object sender, EventArgs e)
         {
-            this.OnSuccess(sender, e);
+            if (this.OnSuccess != null)
+            {
+                this.OnSuccess(sender, e);
+            }
         }
 
         #endregion

@@ -59,8 +59,8 @@ namespace MigrationToolkit
                     if ((HttpContext.Current != null) && (HttpContext.Current.Server != null))
                     {
                         // MapPath("~/") yields the physical application root, ending with a
-                        // backslash.
-                        mASCXControlsDirectory = HttpContext.Current.Server.MapPath("~/");
+                        // backslash, which is trimmed as in the setter.
+                        mASCXControlsDirectory = HttpContext.Current.Server.MapPath("~/").TrimEnd('\\');
                     }
                     else
                     {

@@ -50,8 +50,14 @@ namespace MigrationToolkit
                 XmlTextReader xr = new XmlTextReader(this.mConfigFile);
                 // Stops the reader from fetching any external DTD or entity the file refers to.
                 xr.XmlResolver = null;
-                myConfigXMLDoc.Load(xr);
-                xr.Close();
+                try
+                {
+                    myConfigXMLDoc.Load(xr);
+                }
+                finally
+                {
+                    xr.Close();
+                }
 
                 //Get the app settings
                 XmlNodeList myNodeList = myConfigXMLDoc.GetElementsByTagName("appSettings");
@@ -79,6 +85,7 @@ namespace MigrationToolkit
             set
             {
                 this.mConfigFile = value;
+                this.appSettingsDictionary = null;
                 this.LoadConfig();
             }
         }

@@ -50,8 +50,8 @@ namespace MigrationToolkit
         /// </summary>
         private void LoadConfig()
         {
-            // Loading happens only while no dictionary exists. Assigning ConfigFile after a
-            // successful load keeps the first file's keys.
+            // Loading happens only while no dictionary exists. Assigning ConfigFile clears it, so
+            // the new file's keys replace the old ones.
             if (configDictionary == null)
             {
                 Dictionary<string, string> dic = new Dictionary<string, string>();
@@ -60,8 +60,14 @@ namespace MigrationToolkit
                 XmlDocument xmlDoc = new XmlDocument();
                 XmlTextReader reader = new XmlTextReader(mConfigFile);
                 reader.XmlResolver = null;
-                xmlDoc.Load(reader);
-                reader.Close();
+                try
+                {
+                    xmlDoc.Load(reader);
+                }
+                finally
+                {
+                    reader.Close();
+                }
 
                 XmlNodeList nodes = xmlDoc.GetElementsByTagName("key");
                 foreach (XmlNode n in nodes)
@@ -102,6 +108,7 @@ namespace MigrationToolkit
             set
             {
                 this.mConfigFile = value;
+                this.configDictionary = null;
                 this.LoadConfig();
             }
         }

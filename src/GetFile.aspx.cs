@@ -108,6 +108,11 @@ public partial class GetFile : System.Web.UI.Page
                     fileUrl += FirstCharacter + "maxSideSize=" + maxSideSize;
                     mParamCount++;
                 }
+                if (disposition != "")
+                {
+                    fileUrl += FirstCharacter + "disposition=" + Server.UrlEncode(disposition);
+                    mParamCount++;
+                }
             }
             else
             {

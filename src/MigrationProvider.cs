@@ -1688,19 +1688,22 @@ namespace MigrationToolkit
                                         permName = "AuthorIssues";
                                         break;
                                     case "modify":
-                                        // One source permission becomes a ';' list. It is passed
-                                        // as a single name to the lookup below.
+                                        // One source permission becomes a ';' list. Each name in
+                                        // it is looked up and linked below.
                                         permName = "Configure;ManageSubscribers;ManageTemplates";
                                         break;
                                 }
                                 break;
                         }
 
-                        PermissionNameInfo pni = PermissionNameInfoProvider.GetPermissionNameInfo(permName, resName, className);
-                        if (pni != null)
+                        foreach (string name in permName.Split(';'))
                         {
-                            // Link permission
-                            GlobalPermissionProvider.SetRolePermission(ri.RoleID, pni.PermissionId);
+                            PermissionNameInfo pni = PermissionNameInfoProvider.GetPermissionNameInfo(name, resName, className);
+                            if (pni != null)
+                            {
+                                // Link permission
+                                GlobalPermissionProvider.SetRolePermission(ri.RoleID, pni.PermissionId);
+                            }
                         }
                     }
                 }
@@ -2460,7 +2463,7 @@ namespace MigrationToolkit
                                             treeNode.SetValue("DocumentCheckedOutWhen", drNodeData["CheckedOutWhen"]);
 
                                             // Secured area
-                                            if (securedAreas.Contains(";" + nodeAliasPath + ";"))
+                                            if (securedAreas.Contains(";" + nodeAliasPath.ToLower() + ";"))
                                             {
                                                 treeNode.SetValue("IsSecuredNode", true);
                                             }
@@ -3769,7 +3772,7 @@ namespace MigrationToolkit
                     ISump.TemplateDisplayName = display + " - Subscription confirmation";
                     ISump.TemplateSiteID = mSite.SiteID;
                     ISump.TemplateHeader = "<html>\n<head>\n</head>\n<body>";
-                    ISump.TemplateBody = (string)dr["NewsletterConfirmationText"] + "<br />{%UnsubscribeLink%}";
+                    ISump.TemplateBody = ValidationHelper.GetString(dr["NewsletterConfirmationText"], "") + "<br />{%UnsubscribeLink%}";
                     ISump.TemplateFooter = "</body>\n</html>";
                     ISump.TemplateType = "S";
 
@@ -3781,7 +3784,7 @@ namespace MigrationToolkit
                     unSump.TemplateDisplayName = display + " - Unsubscription confirmation";
                     unSump.TemplateSiteID = mSite.SiteID;
                     unSump.TemplateHeader = "<html>\n<head>\n</head>\n<body>";
-                    unSump.TemplateBody = (string)dr["NewsletterUnsubscriptionText"];
+                    unSump.TemplateBody = ValidationHelper.GetString(dr["NewsletterUnsubscriptionText"], "");
                     unSump.TemplateFooter = "</body>\n</html>";
                     unSump.TemplateType = "U";
 
@@ -4035,8 +4038,11 @@ namespace MigrationToolkit
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                // A failed copy fails the step, so no template or control is registered without
+                // its file.
+                throw new IOException(ex.Message + " (" + targetFilePath + ")", ex);
             }
         }
 

@@ -168,6 +168,7 @@ namespace MigrationToolkit
             {
                 // User decides what to do
                 bool end = false;
+                bool recovered = false;
                 // Retry and Ignore end the loop only when the provider reports true. A false
                 // result shows the dialog again with the provider's current error and last object.
                 while (!end)
@@ -175,7 +176,7 @@ namespace MigrationToolkit
                     switch (MessageBox.Show(Provider.ErrorMessage + "\n\n" + Provider.LastObject, ResHelper.GetString("Error.Title"), MessageBoxButtons.AbortRetryIgnore, MessageBoxIcon.Error))
                     {
                         case DialogResult.Retry:
-                            end = Provider.ContinueMigration(false);
+                            end = recovered = Provider.ContinueMigration(false);
                             break;
 
                         case DialogResult.Abort:
@@ -183,7 +184,7 @@ namespace MigrationToolkit
                             break;
 
                         case DialogResult.Ignore:
-                            end = Provider.ContinueNextStep();
+                            end = recovered = Provider.ContinueNextStep();
                             break;
 
                         default:
@@ -192,11 +193,14 @@ namespace MigrationToolkit
                     }
                 }
 
-                // Every way out of the dialog loop ends here: OnError is raised and the step
-                // returns false.
-                this.mRunning = false;
-                this.RaiseOnError(this, null);
-                return false;
+                // Abort and a closed dialog end here: OnError is raised and the step returns false.
+                // A Retry or Ignore that finishes the migration goes on below as a success.
+                if (!recovered)
+                {
+                    this.mRunning = false;
+                    this.RaiseOnError(this, null);
+                    return false;
+                }
             }
 
             this.mRunning = false;

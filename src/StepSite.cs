@@ -177,10 +177,10 @@ namespace MigrationToolkit
         {
 
             // Apply provided parameters
-            Provider.SiteDisplayName = this.txtDisplayName.Text;
+            Provider.SiteDisplayName = this.txtDisplayName.Text.Trim();
             // Values are stored on the provider before they are checked, so rejected input still
-            // stays on it. Unlike the code name and domain, the display name is not trimmed, and
-            // only the exact empty string is rejected.
+            // stays on it. Like the code name and domain, the display name is trimmed, so a blank
+            // one is rejected.
             if (Provider.SiteDisplayName == "")
             {
                 MessageBox.Show(ResHelper.GetString("StepSite.ErrorEmptyDisplayName"), ResHelper.GetString("Warning.Title"), MessageBoxButtons.OK, MessageBoxIcon.Warning);

@@ -13,6 +13,7 @@ namespace MigrationToolkit.Tests
 
         public ModulesTests()
         {
+            env.ExecuteSource("UPDATE Newsletter_Newsletter SET NewsletterConfirmationText = NULL");
             env.Migrate();
             site = Id("SELECT SiteID FROM CMS_Site WHERE SiteName = 'testsite'");
         }
@@ -92,6 +93,9 @@ namespace MigrationToolkit.Tests
             DataRow nl = Row("SELECT * FROM Newsletter_Newsletter WHERE NewsletterSiteID = @p0 AND NewsletterName = 'news.weekly' AND NewsletterDisplayName = 'Weekly news'", site);
             string type = "SELECT TemplateType FROM Newsletter_EmailTemplate WHERE TemplateID = @p0";
             Assert.Equal(new object[] { "S", "U", "I" }, new[] { "NewsletterSubscriptionTemplateID", "NewsletterUnsubscriptionTemplateID", "NewsletterTemplateID" }.Select(c => Row(type, nl[c])[0]));
+            // The source newsletter has no confirmation text
+            string body = "SELECT TemplateBody FROM Newsletter_EmailTemplate WHERE TemplateID = @p0";
+            Assert.Equal(new object[] { "<br />{%UnsubscribeLink%}", "You are unsubscribed." }, new[] { "NewsletterSubscriptionTemplateID", "NewsletterUnsubscriptionTemplateID" }.Select(c => Row(body, nl[c])[0]));
             DataRow issue = Row("SELECT * FROM Newsletter_NewsletterIssue WHERE IssueNewsletterID = @p0 AND IssueTemplateID = @p1", nl["NewsletterID"], nl["NewsletterTemplateID"]);
             Assert.Contains("<p>Hello readers</p>", (string)issue["IssueText"]);
 

@@ -80,6 +80,15 @@ namespace MigrationToolkit.Tests
 
 
         [Fact]
+        public void StepWithoutHandlersRaisesItsEvents()
+        {
+            StepProgress step = new StepProgress();
+            step.RaiseOnError(step, null);
+            step.RaiseOnSuccess(step, null);
+        }
+
+
+        [Fact]
         public void CancelStopsAfterTheCurrentStep()
         {
             using (TestEnvironment env = new TestEnvironment())

@@ -110,7 +110,8 @@ namespace MigrationToolkit.Tests
                 "SELECT u.UserName || ' ' || r.RoleName FROM CMS_UserRole ur JOIN CMS_User u ON u.UserID = ur.UserID JOIN CMS_Role r ON r.RoleID = ur.RoleID WHERE r.SiteID = @p0 ORDER BY 1", siteId));
 
             // Role permissions with the renames; the custom resource's permission has no target twin
-            Assert.Equal("cms.editors CMS.Content Read;cms.editors CMS.Staging ManageTasks;sales CMS.ECommerce ECommerceModify;sales CMS.Tools Open", Rows(env,
+            Assert.Equal("cms.editors CMS.Content Read;cms.editors CMS.Staging ManageTasks;sales CMS.ECommerce ECommerceModify;"
+                + "sales CMS.Newsletter Configure;sales CMS.Newsletter ManageSubscribers;sales CMS.Newsletter ManageTemplates;sales CMS.Tools Open", Rows(env,
                 "SELECT r.RoleName || ' ' || s.ResourceName || ' ' || p.PermissionName FROM CMS_RolePermission rp JOIN CMS_Role r ON r.RoleID = rp.RoleID " +
                 "JOIN CMS_Permission p ON p.PermissionID = rp.PermissionID JOIN CMS_Resource s ON s.ResourceID = p.ResourceID WHERE r.SiteID = @p0 ORDER BY 1", siteId));
 

@@ -23,6 +23,8 @@ namespace MigrationToolkit.Tests
             string config = Path.Combine(Env.SourceFolder, "web.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("\"CMSDefaultCultureCode\" value=\"en-US\"", "\"CMSDefaultCultureCode\" value=\"en-GB\""));
             Env.ExecuteSource("UPDATE CMS_Class SET WorkflowID = 1 WHERE ClassName = 'custom.article'");
+            // Secured areas are matched whatever the case of the path
+            Env.ExecuteSource("UPDATE CMS_Tree SET AliasPath = '/Members' WHERE NodeID = 6");
             Assert.True(Env.Provider.LoadConfigs());
             Env.Migrate();
             Env.Migrate();

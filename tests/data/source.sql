@@ -2,7 +2,7 @@
 
 -- Sample CMS 1.9a source database, part 10: users, roles, resources, permissions, relationship
 -- names, cultures and applications. CMS_RolePermission rows here use resource permissions only
--- (the join to CMS_Class, part 20, finds nothing for them).
+-- (the join to CMS_Class, part 20, finds nothing for them); the newsletter Modify one maps to three.
 CREATE TABLE CMS_User (UserID INTEGER PRIMARY KEY, UserName NVARCHAR(100) NOT NULL, FirstName NVARCHAR(100), MiddleName NVARCHAR(100),
   LastName NVARCHAR(100), FullName NVARCHAR(450), Email NVARCHAR(100), UserPassword NVARCHAR(100),
   PreferredContentCultureCode NVARCHAR(10), PreferredUICultureCode NVARCHAR(10));
@@ -23,10 +23,11 @@ INSERT INTO CMS_User VALUES (1, 'administrator', 'Admin', '', 'Istrator', 'Admin
 INSERT INTO CMS_Role VALUES (1, 'cms.administrators', 'Administrators'), (2, 'cms.editors', 'Editors'), (3, 'sales', 'Sales');
 INSERT INTO CMS_UserRole VALUES (1, 1), (3, 2), (3, 3);
 INSERT INTO CMS_Resource VALUES (1, 'cms.content', 'Content', NULL, 0), (2, 'cms.contentstaging', 'Content staging', NULL, 0),
-  (3, 'e-commerce', 'E-commerce', NULL, 0), (4, 'cms.tools', 'Tools', NULL, 0), (5, 'custom.reports', 'Reports', '~/reports/default.aspx', 1);
+  (3, 'e-commerce', 'E-commerce', NULL, 0), (4, 'cms.tools', 'Tools', NULL, 0), (5, 'custom.reports', 'Reports', '~/reports/default.aspx', 1),
+  (6, 'cms.newsletter', 'Newsletters', NULL, 0);
 INSERT INTO CMS_Permission VALUES (1, 'Read', 'Read', NULL, 1), (2, 'Publish', 'Publish', NULL, 2), (3, 'Modify', 'Modify', NULL, 3),
-  (4, 'Read', 'Read', NULL, 4), (5, 'View', 'View', NULL, 5);
-INSERT INTO CMS_RolePermission VALUES (2, 1), (2, 2), (3, 3), (3, 4), (3, 5);
+  (4, 'Read', 'Read', NULL, 4), (5, 'View', 'View', NULL, 5), (6, 'Modify', 'Modify', NULL, 6);
+INSERT INTO CMS_RolePermission VALUES (2, 1), (2, 2), (3, 3), (3, 4), (3, 5), (3, 6);
 INSERT INTO CMS_RelationshipName VALUES (1, 'isrelatedto', 'Is related to'), (2, 'ispartof', 'Is part of');
 INSERT INTO CMS_Culture VALUES (1, 'en-US', 'English'), (2, 'cs-CZ', 'Czech');
 INSERT INTO CMS_Application VALUES (1, 'cms.reports', 'Reports', '~/reports/default.aspx');
