@@ -243,7 +243,7 @@ namespace MigrationToolkit
         /// <summary>
         /// Gets the CMS Workflow step roles
         /// </summary>
-        public DataSet GetWorfklowStepRoles()
+        public DataSet GetWorkflowStepRoles()
         {
             return this.GetTableContent("CMS_WorkflowStepRoles INNER JOIN CMS_Role ON CMS_WorkflowStepRoles.RoleID = CMS_Role.RoleID INNER JOIN CMS_WorkflowStep ON CMS_WorkflowStepRoles.StepID = CMS_WorkflowStep.StepID");
         }

@@ -255,7 +255,7 @@ namespace MigrationToolkit
         private const int mStepCultures = 7;
         private const int mStepResources = 8;
         private const int mStepWorkflows = 9;
-        private const int mStepWorfkflowStepRoles = 10;
+        private const int mStepWorkflowStepRoles = 10;
         private const int mStepPageTemplates = 11;
         private const int mStepUserControls = 12;
         private const int mStepClasses = 13;
@@ -714,7 +714,7 @@ namespace MigrationToolkit
                             break;
 
                         // Migrate workflow step roles
-                        case mStepWorfkflowStepRoles:
+                        case mStepWorkflowStepRoles:
                             ProgressLog.LogEvent(ResHelper.GetString("Migration.MigratingWorkflowStepRoles"));
                             MigrateWorkflowStepRoles();
                             break;
@@ -1422,12 +1422,12 @@ namespace MigrationToolkit
                         continue;
                     }
 
-                    DataClassInfo parenttMuseClass = DataClassInfoProvider.GetDataClass(parentClassName);
+                    DataClassInfo parentMuseClass = DataClassInfoProvider.GetDataClass(parentClassName);
                     DataClassInfo childMuseClass = DataClassInfoProvider.GetDataClass(childClassName);
 
-                    if ((parenttMuseClass != null) && (childMuseClass != null))
+                    if ((parentMuseClass != null) && (childMuseClass != null))
                     {
-                        DataClassInfoProvider.AllowChildClass(parenttMuseClass.ClassID, childMuseClass.ClassID);
+                        DataClassInfoProvider.AllowChildClass(parentMuseClass.ClassID, childMuseClass.ClassID);
                     }
                 }
             }
@@ -2012,7 +2012,7 @@ namespace MigrationToolkit
 
             // Get workflow step roles
 
-            DataSet dsRoles = source.GetWorfklowStepRoles();
+            DataSet dsRoles = source.GetWorkflowStepRoles();
 
             // Link workflow step with roles
 
@@ -4089,13 +4089,13 @@ namespace MigrationToolkit
         /// Translates the original ID to the new ID using the given translation table.
         /// </summary>
         /// <param name="originalId">Original ID</param>
-        /// <param name="tranlationTable">Translation table</param>
-        public int TranslateId(object originalId, Hashtable tranlationTable)
+        /// <param name="translationTable">Translation table</param>
+        public int TranslateId(object originalId, Hashtable translationTable)
         {
             // An id that is missing or cannot be parsed becomes 0, and so does an id with no
             // mapping. Callers treat any value of 0 or less as "no reference".
             int id = ValidationHelper.GetInteger(originalId, 0);
-            id = ValidationHelper.GetInteger(tranlationTable[id], 0);
+            id = ValidationHelper.GetInteger(translationTable[id], 0);
 
             return id;
         }
