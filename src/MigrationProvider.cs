@@ -1067,10 +1067,10 @@ namespace MigrationToolkit
                     // Coupled table names and primary key columns are stored by the translated
                     // class name. MigrateDocuments looks them up with the same name to read each
                     // document's data.
-                    string mDataTable = ValidationHelper.GetString(metaSource.Settings["tablename"], "");
-                    if (mDataTable != "")
+                    string dataTable = ValidationHelper.GetString(metaSource.Settings["tablename"], "");
+                    if (dataTable != "")
                     {
-                        mSourceCoupledTables[className.ToLower()] = mDataTable;
+                        mSourceCoupledTables[className.ToLower()] = dataTable;
                     }
 
                     // Primary
@@ -1097,9 +1097,9 @@ namespace MigrationToolkit
 
                         museClass.ClassIsCoupledClass = ValidationHelper.GetBoolean(dr["IsCoupledClass"], false);
                         museClass.ClassIsDocumentType = true;
-                        museClass.ClassTableName = mDataTable;
+                        museClass.ClassTableName = dataTable;
 
-                        if (mDataTable == "")
+                        if (dataTable == "")
                         {
                             museClass.ClassIsCoupledClass = false;
                         }
@@ -1313,10 +1313,10 @@ namespace MigrationToolkit
                         mLastObject = ti.TransformationFullName;
 
                         // Check whether the transformation already exits
-                        TransformationInfo mTransfo = TransformationInfoProvider.GetTransformation(ti.TransformationFullName);
-                        if (mTransfo != null)
+                        TransformationInfo existing = TransformationInfoProvider.GetTransformation(ti.TransformationFullName);
+                        if (existing != null)
                         {
-                            ti.TransformationID = mTransfo.TransformationID;
+                            ti.TransformationID = existing.TransformationID;
                         }
 
                         ti.TransformationClassID = museClass.ClassID;
@@ -1444,7 +1444,7 @@ namespace MigrationToolkit
             CMS1DataProvider source = mSourceData;
 
             // Prepare variables
-            string mPasswordFormat = ValidationHelper.GetString(mSourceSettings.AppSettings["CMSPasswordFormat"], "");
+            string passwordFormat = ValidationHelper.GetString(mSourceSettings.AppSettings["CMSPasswordFormat"], "");
             // A source user whose id matches this setting becomes the site default user and the
             // owner of the tree operations in MigrateDocuments.
             int defaultUserId = ValidationHelper.GetInteger(mSourceSettings.AppSettings["CMSDefaultUserID"], 0);
@@ -1476,7 +1476,7 @@ namespace MigrationToolkit
                     ui.FirstName = ValidationHelper.GetString(drUser["FirstName"], "");
                     ui.MiddleName = ValidationHelper.GetString(drUser["MiddleName"], "");
                     ui.LastName = ValidationHelper.GetString(drUser["LastName"], "");
-                    ui.PasswordFormat = mPasswordFormat;
+                    ui.PasswordFormat = passwordFormat;
                     ui.PreferredCultureCode = ValidationHelper.GetString(drUser["PreferredContentCultureCode"], "");
                     ui.PreferredUICultureCode = ValidationHelper.GetString(drUser["PreferredUICultureCode"], "");
                     ui.UserName = userName;
@@ -2162,15 +2162,15 @@ namespace MigrationToolkit
 
             TranslationHelper th = mTranslations;
 
-            TreeProvider mTree = new TreeProvider(mDefaultUser);
-            AttachmentManager attMan = new AttachmentManager(mTree.Connection);
-            WorkflowManager mWorkflowManager = new WorkflowManager(mTree);
-            VersionManager vm = new VersionManager(mTree);
-            AclProvider mAclProvider = new AclProvider(mTree);
+            TreeProvider tree = new TreeProvider(mDefaultUser);
+            AttachmentManager attMan = new AttachmentManager(tree.Connection);
+            WorkflowManager workflowManager = new WorkflowManager(tree);
+            VersionManager vm = new VersionManager(tree);
+            AclProvider aclProvider = new AclProvider(tree);
 
             // Tree operations run as mDefaultUser, so MigrateUsers must have run first.
-            TreeNode mRootNode = mTree.SelectSingleNode(SiteName, "/", "##ALL##", false, "CMS.Root", false);
-            if (mRootNode == null)
+            TreeNode rootNode = tree.SelectSingleNode(SiteName, "/", "##ALL##", false, "CMS.Root", false);
+            if (rootNode == null)
             {
                 throw new Exception("[MigrationProvider.MigrateDocuments]: Root node not found.");
             }
@@ -2181,7 +2181,7 @@ namespace MigrationToolkit
             try
             {
                 // Open DB connection
-                mTree.Connection.DataConnection.Open();
+                tree.Connection.DataConnection.Open();
                 open = true;
 
                 // A fresh run deletes all existing content under the root, and a resumed run keeps
@@ -2189,14 +2189,14 @@ namespace MigrationToolkit
                 if (!mContinueLast)
                 {
                     // Clear other content on site
-                    DocumentHelper.DeleteDocument(mRootNode, mTree, true, true);
+                    DocumentHelper.DeleteDocument(rootNode, tree, true, true);
                 }
 
                 // Setup GUIDs
                 mNodeGUIDs.Clear();
                 // The root GUID is mapped to "/", so selector fields that point at "/" resolve to
                 // the existing root.
-                mNodeGUIDs["/"] = mRootNode.NodeGUID;
+                mNodeGUIDs["/"] = rootNode.NodeGUID;
 
                 mImageSelectorFields = FormHelper.GetClassesFields(FormFieldControlTypeEnum.ImageSelector);
                 mFileSelectorFields = FormHelper.GetClassesFields(FormFieldControlTypeEnum.FileSelector);
@@ -2275,7 +2275,7 @@ namespace MigrationToolkit
                                 // half-written behind.
                                 try
                                 {
-                                    mTree.Connection.DataConnection.BeginTransaction();
+                                    tree.Connection.DataConnection.BeginTransaction();
                                     transaction = true;
 
                                     int nodeId = ValidationHelper.GetInteger(drNode["NodeID"], 0);
@@ -2320,7 +2320,7 @@ namespace MigrationToolkit
                                             // so it has to commit and clear the flag here.
                                             // Otherwise the finally block would roll back, and the
                                             // transaction would stay open for the next row.
-                                            mTree.Connection.DataConnection.CommitTransaction();
+                                            tree.Connection.DataConnection.CommitTransaction();
                                             transaction = false;
                                             continue;
                                         }
@@ -2385,7 +2385,7 @@ namespace MigrationToolkit
                                             // aborts the row.
                                             if (newParentPath != parentPath)
                                             {
-                                                parent = mTree.SelectSingleNode(SiteName, newParentPath, "##ALL##", false, null, false);
+                                                parent = tree.SelectSingleNode(SiteName, newParentPath, "##ALL##", false, null, false);
                                                 if (parent == null)
                                                 {
                                                     throw new Exception("[MigrationProvider.MigrateDocuments]: Parent node for document '" + nodeAliasPath + "' not found.");
@@ -2395,19 +2395,19 @@ namespace MigrationToolkit
                                             }
 
                                             // Select new node
-                                            TreeNode treeNode = mTree.SelectSingleNode(SiteName, nodeAliasPath, culture, false, classname, false);
+                                            TreeNode treeNode = tree.SelectSingleNode(SiteName, nodeAliasPath, culture, false, classname, false);
 
                                             // Select old node
                                             if (treeNode == null)
                                             {
-                                                treeNode = mTree.SelectSingleNode(SiteName, nodeAliasPath, "##ALL##", false, classname, false);
+                                                treeNode = tree.SelectSingleNode(SiteName, nodeAliasPath, "##ALL##", false, classname, false);
                                                 if (treeNode != null)
                                                 {
                                                     treeNode.SetValue("DocumentID", 0);
                                                 }
                                                 else
                                                 {
-                                                    treeNode = new TreeNode(classname, mTree);
+                                                    treeNode = new TreeNode(classname, tree);
                                                 }
                                             }
 
@@ -2501,8 +2501,8 @@ namespace MigrationToolkit
                                                         // Set default alias path template id to settings
                                                         if (mDefaultAliasPath.ToLower() == nodeAliasPath.ToLower())
                                                         {
-                                                            mRootNode.DocumentPageTemplateID = treeNode.DocumentPageTemplateID;
-                                                            mRootNode.Update();
+                                                            rootNode.DocumentPageTemplateID = treeNode.DocumentPageTemplateID;
+                                                            rootNode.Update();
                                                         }
                                                     }
                                                     break;
@@ -2537,7 +2537,7 @@ namespace MigrationToolkit
 
                                                     if (drNodeData["FileBinary"] != DBNull.Value)
                                                     {
-                                                        AttachmentInfo ai = new AttachmentInfo(mTree.Connection);
+                                                        AttachmentInfo ai = new AttachmentInfo(tree.Connection);
                                                         ai.AttachmentBinary = (byte[])drNodeData["FileBinary"];
                                                         ai.AttachmentExtension = "." + drNodeData["FileExtension"];
                                                         ai.AttachmentMimeType = ValidationHelper.GetString(drNodeData["FileMimeType"], "");
@@ -2603,7 +2603,7 @@ namespace MigrationToolkit
                                                 {
                                                     // Create new ACL
                                                     DataRow aclRow = originalAcl[0];
-                                                    aclClassInfo = new DataClass("CMS.ACL", mTree.Connection);
+                                                    aclClassInfo = new DataClass("CMS.ACL", tree.Connection);
 
                                                     // Translate inherited ACLs
                                                     string inhACLs = ValidationHelper.GetString(aclRow["InheritedACLs"], "");
@@ -2653,7 +2653,7 @@ namespace MigrationToolkit
 
                                                         foreach (DataRow aclItem in aclItems)
                                                         {
-                                                            DataClass aclItemClassInfo = new DataClass("CMS.ACLItem", mTree.Connection);
+                                                            DataClass aclItemClassInfo = new DataClass("CMS.ACLItem", tree.Connection);
 
                                                             aclItemClassInfo.SetValue("ACLID", translateAclId);
                                                             aclItemClassInfo.SetValue("Allowed", aclItem["Allowed"]);
@@ -2697,7 +2697,7 @@ namespace MigrationToolkit
                                                         DataRow motherRow = data.Tables[0].Rows[0];
 
                                                         // Insert new history data
-                                                        DataClass ci = new DataClass("CMS.VersionHistory", mTree.Connection);
+                                                        DataClass ci = new DataClass("CMS.VersionHistory", tree.Connection);
 
                                                         // Set ids
                                                         ci.SetValue("DocumentID", primaryData.DocumentID);
@@ -2735,7 +2735,7 @@ namespace MigrationToolkit
                                                                 DataHelper.TranslateBinaryColumn(data.Tables[0], "FileBinary");
                                                                 if (motherRow["FileBinary"] != DBNull.Value)
                                                                 {
-                                                                    DataClass aci = new DataClass("CMS.AttachmentHistory", mTree.Connection);
+                                                                    DataClass aci = new DataClass("CMS.AttachmentHistory", tree.Connection);
                                                                     byte[] bi = (byte[])motherRow["FileBinary"];
 
                                                                     aci.SetValue("AttachmentBinary", bi);
@@ -2773,7 +2773,7 @@ namespace MigrationToolkit
                                                         int id = ValidationHelper.GetInteger(ci.GetValue("VersionHistoryID"), 0);
                                                         if ((id > 0) && (attachmentHistoryId > 0))
                                                         {
-                                                            VersionManager.AddAttachmentToVersion(id, attachmentHistoryId, mTree.Connection);
+                                                            VersionManager.AddAttachmentToVersion(id, attachmentHistoryId, tree.Connection);
                                                         }
 
                                                         // The source checked-out and published version ids
@@ -2800,7 +2800,7 @@ namespace MigrationToolkit
                                             }
                                             else
                                             {
-                                                WorkflowInfo wi = mWorkflowManager.GetNodeWorkflow(treeNode);
+                                                WorkflowInfo wi = workflowManager.GetNodeWorkflow(treeNode);
                                                 if (wi != null)
                                                 {
                                                     vm.EnsureVersion(treeNode);
@@ -2811,7 +2811,7 @@ namespace MigrationToolkit
                                     mCurrentSubProgress++;
 
                                     // Commit transaction
-                                    mTree.Connection.DataConnection.CommitTransaction();
+                                    tree.Connection.DataConnection.CommitTransaction();
                                     transaction = false;
                                 }
                                 finally
@@ -2819,7 +2819,7 @@ namespace MigrationToolkit
                                     if (transaction)
                                     {
                                         // Rollback if not committed
-                                        mTree.Connection.DataConnection.RollbackTransaction();
+                                        tree.Connection.DataConnection.RollbackTransaction();
                                     }
                                 }
                             }
@@ -2833,7 +2833,7 @@ namespace MigrationToolkit
                 // Dispose DB connection
                 if (open)
                 {
-                    mTree.Connection.DataConnection.Close();
+                    tree.Connection.DataConnection.Close();
                 }
             }
 
@@ -2998,7 +2998,7 @@ namespace MigrationToolkit
         private bool MigrateRelationships()
         {
             CMS1DataProvider source = mSourceData;
-            TreeProvider mTree = new TreeProvider(mDefaultUser);
+            TreeProvider tree = new TreeProvider(mDefaultUser);
 
             // Get relationships
             DataSet dsRelationships = source.GetRelationships();
@@ -3017,10 +3017,10 @@ namespace MigrationToolkit
                         // Nodes
                         string leftPath = ValidationHelper.GetString(dr["LeftAliasPath"], "");
 
-                        TreeNode left = mTree.SelectSingleNode(SiteName, leftPath, "##ALL##", false, null, false);
+                        TreeNode left = tree.SelectSingleNode(SiteName, leftPath, "##ALL##", false, null, false);
                         string rightPath = ValidationHelper.GetString(dr["RightAliasPath"], "");
 
-                        TreeNode right = mTree.SelectSingleNode(SiteName, rightPath, "##ALL##", false, null, false);
+                        TreeNode right = tree.SelectSingleNode(SiteName, rightPath, "##ALL##", false, null, false);
 
                         if ((left != null) && (right != null))
                         {
@@ -3564,17 +3564,17 @@ namespace MigrationToolkit
                 {
                     // Basic info
                     int oldCustomerId = ValidationHelper.GetInteger(dr["CustomerID"], 0);
-                    int oldUserId = TranslateId(dr["CustomerUserID"], mUsersTranslation);
+                    int userId = TranslateId(dr["CustomerUserID"], mUsersTranslation);
 
                     // Customers are matched by translated user id. Anonymous customers (user 0)
                     // may all resolve to the same record.
-                    CustomerInfo ci = CustomerInfoProvider.GetCustomerInfoByUserId(oldUserId);
+                    CustomerInfo ci = CustomerInfoProvider.GetCustomerInfoByUserId(userId);
 
                     // Create new customer
                     if (ci == null)
                     {
                         ci = new CustomerInfo();
-                        ci.CustomerUserID = oldUserId;
+                        ci.CustomerUserID = userId;
                         ci.CustomerEnabled = true;
                         ci.CustomerGUID = System.Guid.NewGuid();
                     }
