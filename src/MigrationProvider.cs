@@ -3767,60 +3767,60 @@ namespace MigrationToolkit
                     int oldId = ValidationHelper.GetInteger(dr["NewsletterID"], 0);
 
                     // Setup subscription template
-                    CMS.Newsletter.EmailTemplate ISump = new CMS.Newsletter.EmailTemplate();
-                    ISump.TemplateName = name + ".Subscription";
-                    ISump.TemplateDisplayName = display + " - Subscription confirmation";
-                    ISump.TemplateSiteID = mSite.SiteID;
-                    ISump.TemplateHeader = "<html>\n<head>\n</head>\n<body>";
-                    ISump.TemplateBody = ValidationHelper.GetString(dr["NewsletterConfirmationText"], "") + "<br />{%UnsubscribeLink%}";
-                    ISump.TemplateFooter = "</body>\n</html>";
-                    ISump.TemplateType = "S";
+                    CMS.Newsletter.EmailTemplate subscriptionTemplate = new CMS.Newsletter.EmailTemplate();
+                    subscriptionTemplate.TemplateName = name + ".Subscription";
+                    subscriptionTemplate.TemplateDisplayName = display + " - Subscription confirmation";
+                    subscriptionTemplate.TemplateSiteID = mSite.SiteID;
+                    subscriptionTemplate.TemplateHeader = "<html>\n<head>\n</head>\n<body>";
+                    subscriptionTemplate.TemplateBody = ValidationHelper.GetString(dr["NewsletterConfirmationText"], "") + "<br />{%UnsubscribeLink%}";
+                    subscriptionTemplate.TemplateFooter = "</body>\n</html>";
+                    subscriptionTemplate.TemplateType = "S";
 
-                    CMS.Newsletter.EmailTemplateProvider.SetEmailTemplate(ISump);
+                    CMS.Newsletter.EmailTemplateProvider.SetEmailTemplate(subscriptionTemplate);
 
                     // Setup unsubscription template
-                    CMS.Newsletter.EmailTemplate unSump = new CMS.Newsletter.EmailTemplate();
-                    unSump.TemplateName = name + ".Unsubscription";
-                    unSump.TemplateDisplayName = display + " - Unsubscription confirmation";
-                    unSump.TemplateSiteID = mSite.SiteID;
-                    unSump.TemplateHeader = "<html>\n<head>\n</head>\n<body>";
-                    unSump.TemplateBody = ValidationHelper.GetString(dr["NewsletterUnsubscriptionText"], "");
-                    unSump.TemplateFooter = "</body>\n</html>";
-                    unSump.TemplateType = "U";
+                    CMS.Newsletter.EmailTemplate unsubscriptionTemplate = new CMS.Newsletter.EmailTemplate();
+                    unsubscriptionTemplate.TemplateName = name + ".Unsubscription";
+                    unsubscriptionTemplate.TemplateDisplayName = display + " - Unsubscription confirmation";
+                    unsubscriptionTemplate.TemplateSiteID = mSite.SiteID;
+                    unsubscriptionTemplate.TemplateHeader = "<html>\n<head>\n</head>\n<body>";
+                    unsubscriptionTemplate.TemplateBody = ValidationHelper.GetString(dr["NewsletterUnsubscriptionText"], "");
+                    unsubscriptionTemplate.TemplateFooter = "</body>\n</html>";
+                    unsubscriptionTemplate.TemplateType = "U";
 
-                    CMS.Newsletter.EmailTemplateProvider.SetEmailTemplate(unSump);
+                    CMS.Newsletter.EmailTemplateProvider.SetEmailTemplate(unsubscriptionTemplate);
 
                     // Setup issue template
-                    CMS.Newsletter.EmailTemplate issume = new CMS.Newsletter.EmailTemplate();
-                    issume.TemplateName = name + ".Issue";
-                    issume.TemplateDisplayName = display + " - Issue";
-                    issume.TemplateSiteID = mSite.SiteID;
-                    issume.TemplateHeader = "<html>\n<head>\n</head>\n<body>";
+                    CMS.Newsletter.EmailTemplate issueTemplate = new CMS.Newsletter.EmailTemplate();
+                    issueTemplate.TemplateName = name + ".Issue";
+                    issueTemplate.TemplateDisplayName = display + " - Issue";
+                    issueTemplate.TemplateSiteID = mSite.SiteID;
+                    issueTemplate.TemplateHeader = "<html>\n<head>\n</head>\n<body>";
                     // The issue template has one editable region, "body", which matches the region
                     // id wrapped around each issue's text below.
-                    issume.TemplateBody = "$$body:700:500$$<br />{%UnsubscribeLink%}";
-                    issume.TemplateFooter = "</body>\n</html>";
-                    issume.TemplateType = "I";
+                    issueTemplate.TemplateBody = "$$body:700:500$$<br />{%UnsubscribeLink%}";
+                    issueTemplate.TemplateFooter = "</body>\n</html>";
+                    issueTemplate.TemplateType = "I";
 
-                    CMS.Newsletter.EmailTemplateProvider.SetEmailTemplate(issume);
+                    CMS.Newsletter.EmailTemplateProvider.SetEmailTemplate(issueTemplate);
 
                     // Setup newsletter
-                    CMS.Newsletter.Newsletter mNl = new CMS.Newsletter.Newsletter();
-                    mNl.NewsletterDisplayName = display;
-                    mNl.NewsletterGUID = Guid.NewGuid();
-                    mNl.NewsletterName = name;
-                    mNl.NewsletterSiteID = mSite.SiteID;
-                    mNl.NewsletterSubscriptionTemplateID = ISump.TemplateID;
-                    mNl.NewsletterUnsubscriptionTemplateID = unSump.TemplateID;
-                    mNl.NewsletterTemplateID = issume.TemplateID;
-                    mNl.NewsletterType = "T";
-                    mNl.NewsletterSenderName = SiteDisplayName;
-                    mNl.NewsletterSenderEmail = ValidationHelper.GetString(mSourceSettings.AppSettings["CMSSendNewslettersFrom"], "automail@yourdomain.com");
+                    CMS.Newsletter.Newsletter newsletter = new CMS.Newsletter.Newsletter();
+                    newsletter.NewsletterDisplayName = display;
+                    newsletter.NewsletterGUID = Guid.NewGuid();
+                    newsletter.NewsletterName = name;
+                    newsletter.NewsletterSiteID = mSite.SiteID;
+                    newsletter.NewsletterSubscriptionTemplateID = subscriptionTemplate.TemplateID;
+                    newsletter.NewsletterUnsubscriptionTemplateID = unsubscriptionTemplate.TemplateID;
+                    newsletter.NewsletterTemplateID = issueTemplate.TemplateID;
+                    newsletter.NewsletterType = "T";
+                    newsletter.NewsletterSenderName = SiteDisplayName;
+                    newsletter.NewsletterSenderEmail = ValidationHelper.GetString(mSourceSettings.AppSettings["CMSSendNewslettersFrom"], "automail@yourdomain.com");
 
-                    CMS.Newsletter.NewsletterProvider.SetNewsletter(mNl);
+                    CMS.Newsletter.NewsletterProvider.SetNewsletter(newsletter);
 
                     // Create translation
-                    mNewsletterTranslation[oldId] = mNl.NewsletterID;
+                    mNewsletterTranslation[oldId] = newsletter.NewsletterID;
 
                     // Get newsletter issues
                     DataSet issuesDs = source.GetNewsletterIssues(aliasPath);
@@ -3841,8 +3841,8 @@ namespace MigrationToolkit
                             ni.IssueSentEmails = ValidationHelper.GetInteger(iRow["NewsletterSentEmails"], 0);
                             ni.IssueUnsubscribed = ValidationHelper.GetInteger(iRow["NewsletterUnsubscriptions"], 0);
                             ni.IssueMailoutTime = ValidationHelper.GetDateTime(iRow["NewsletterReleaseDate"], DateTimePicker.NOT_SELECTED);
-                            ni.IssueNewsletterID = mNl.NewsletterID;
-                            ni.IssueTemplateID = mNl.NewsletterTemplateID;
+                            ni.IssueNewsletterID = newsletter.NewsletterID;
+                            ni.IssueTemplateID = newsletter.NewsletterTemplateID;
 
                             CMS.Newsletter.IssueProvider.SetIssue(ni);
                         }
