@@ -4016,15 +4016,15 @@ namespace MigrationToolkit
                 if (File.Exists(sourceFilePath))
                 {
                     // Create folder structure
-                    string file = Path.GetDirectoryName(targetFilePath);
-                    if (!Directory.Exists(file))
+                    string targetDirectory = Path.GetDirectoryName(targetFilePath);
+                    if (!Directory.Exists(targetDirectory))
                     {
-                        Directory.CreateDirectory(file);
+                        Directory.CreateDirectory(targetDirectory);
                     }
 
                     // Copy the file and associated "codebehind" files
-                    string inPath = Path.GetDirectoryName(sourceFilePath);
-                    DirectoryInfo dir = new DirectoryInfo(inPath);
+                    string sourceDirectory = Path.GetDirectoryName(sourceFilePath);
+                    DirectoryInfo dir = new DirectoryInfo(sourceDirectory);
 
                     // Every file whose name starts with the source file's name plus '.' is copied,
                     // so "page.aspx" brings "page.aspx.cs" with it. Existing target files are
@@ -4033,7 +4033,7 @@ namespace MigrationToolkit
                     foreach (FileInfo fi in files)
                     {
                         string source = fi.FullName;
-                        string target = file.TrimEnd('\\') + @"\" + fi.Name;
+                        string target = targetDirectory.TrimEnd('\\') + @"\" + fi.Name;
                         File.Copy(source, target, true);
                     }
                 }
