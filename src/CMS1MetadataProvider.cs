@@ -255,15 +255,14 @@ namespace MigrationToolkit
                         fi = di.GetFiles("*.config");
 
                         // Create xslt transformations
-                        TransformationInfo ti2;
                         foreach (FileInfo info in fi)
                         {
-                            ti2 = new TransformationInfo();
-                            ti2.TransformationName = Path.GetFileNameWithoutExtension(info.Name);
-                            ti2.TransformationCode = ReadTextFile(info.FullName);
-                            ti2.TransformationType = TransformationTypeEnum.Xslt;
-                            ti2.TransformationFullName = mClassName + "." + ti2.TransformationName;
-                            trs[Path.GetFileNameWithoutExtension(info.Name).ToLower()] = ti2;
+                            ti = new TransformationInfo();
+                            ti.TransformationName = Path.GetFileNameWithoutExtension(info.Name);
+                            ti.TransformationCode = ReadTextFile(info.FullName);
+                            ti.TransformationType = TransformationTypeEnum.Xslt;
+                            ti.TransformationFullName = mClassName + "." + ti.TransformationName;
+                            trs[Path.GetFileNameWithoutExtension(info.Name).ToLower()] = ti;
                         }
                     }
                     
@@ -368,17 +367,17 @@ namespace MigrationToolkit
                     template.CodeName = Path.GetFileNameWithoutExtension(template.FileName);
 
                     // Get name
-                    XmlNode node2 = node.SelectSingleNode("name");
-                    if (node2 != null)
+                    XmlNode childNode = node.SelectSingleNode("name");
+                    if (childNode != null)
                     {
-                        template.DisplayName = node2.InnerText;
+                        template.DisplayName = childNode.InnerText;
                     }
 
                     // Get description
-                    node2 = node.SelectSingleNode("description");
-                    if (node2 != null)
+                    childNode = node.SelectSingleNode("description");
+                    if (childNode != null)
                     {
-                        template.Description = node2.InnerText;
+                        template.Description = childNode.InnerText;
                     }
 
                     // Set template properties
@@ -427,26 +426,26 @@ namespace MigrationToolkit
                     uc.ControlName = Path.GetFileNameWithoutExtension(uc.ControlFileName);
 
                     // Get name
-                    XmlNode node2 = node.SelectSingleNode("name");
-                    if (node2 != null)
+                    XmlNode childNode = node.SelectSingleNode("name");
+                    if (childNode != null)
                     {
-                        uc.ControlDisplayName = node2.InnerText;
+                        uc.ControlDisplayName = childNode.InnerText;
                     }
 
                     // Get description
-                    node2 = node.SelectSingleNode("description");
-                    if (node2 != null)
+                    childNode = node.SelectSingleNode("description");
+                    if (childNode != null)
                     {
-                        uc.ControlDescription = node2.InnerText;
+                        uc.ControlDescription = childNode.InnerText;
                     }
 
                     // Get the parameter name
-                    node2 = node.SelectSingleNode("parametername");
+                    childNode = node.SelectSingleNode("parametername");
                     // The parameter name is optional. When the element is absent, the
                     // InlineControlInfo default is kept.
-                    if (node2 != null)
+                    if (childNode != null)
                     {
-                        uc.ControlParameterName = node2.InnerText;
+                        uc.ControlParameterName = childNode.InnerText;
                     }
 
                     userControls.Add(uc);
