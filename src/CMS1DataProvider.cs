@@ -399,9 +399,7 @@ namespace MigrationToolkit
             string path = parentPath.TrimEnd('/') + "/%";
             // Single quotes are doubled so a path or name containing ' stays inside the SQL string
             // literal.
-            DataSet ds = this.GetDocuments("CMS_File", "FileID", "AliasPath LIKE '" + path.Replace("'", "''") + "' AND FileName = '" + alias.Replace("'", "''") + "'", "NodeLevel ASC");
-
-            return ds;
+            return this.GetDocuments("CMS_File", "FileID", "AliasPath LIKE '" + path.Replace("'", "''") + "' AND FileName = '" + alias.Replace("'", "''") + "'", "NodeLevel ASC");
         }
 
 

@@ -61,7 +61,7 @@ namespace MigrationToolkit
         /// <summary>
         /// Last finished migration step
         /// </summary>
-        private int mLastStep = 1;
+        private int mLastStep = mStepSite;
 
         /// <summary>
         /// Object with which the continue migration starts
@@ -2864,8 +2864,7 @@ namespace MigrationToolkit
                 {
                     if ((index > 0) && (sourceRow.Table.Columns.Contains(dc.ColumnName)) && (excludeColumns.IndexOf(";" + dc.ColumnName.ToLower() + ";") < 0))
                     {
-                        object value = sourceRow[dc.ColumnName];
-                        node.SetValue(dc.ColumnName, value);
+                        node.SetValue(dc.ColumnName, sourceRow[dc.ColumnName]);
                     }
                     index++;
                 }
@@ -3429,8 +3428,7 @@ namespace MigrationToolkit
             curi.CurrencyIsMain = true;
 
             // Rounding defaults to 2 decimal places when the setting is missing.
-            int round = ValidationHelper.GetInteger(mSourceSettings.GetConfiguration("COMRoundAmount"), 2);
-            curi.CurrencyRoundTo = round;
+            curi.CurrencyRoundTo = ValidationHelper.GetInteger(mSourceSettings.GetConfiguration("COMRoundAmount"), 2);
 
             // The current main currency is cleared first, so only this currency is main.
             CurrencyInfoProvider.RemoveMainCurrency();
