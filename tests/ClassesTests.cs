@@ -16,7 +16,7 @@ namespace MigrationToolkit.Tests
     }
 
 
-    /// <summary>Document types, page templates, user controls, transformations, queries, stylesheet (issue 6).</summary>
+    /// <summary>Document types, page templates, user controls, transformations, queries, stylesheet.</summary>
     public class ClassesTests : IClassFixture<MigratedSample>
     {
         private readonly TestEnvironment env;

@@ -1,4 +1,4 @@
-// The migration run from start to end (issue 4): StepProgress driving MigrationProvider.MigrateSite,
+// The migration run from start to end: StepProgress driving MigrationProvider.MigrateSite,
 // a step that fails with Retry and Ignore as the error dialog calls them, and cancelling.
 using System.Data;
 using System.Linq;

@@ -1,5 +1,5 @@
 // Wizard steps 1 and 2 (folders, configs, removal of a site) and the users, roles, permissions,
-// cultures, resources and relationship names of the migration (issues 3 and 5).
+// cultures, resources and relationship names of the migration.
 using System;
 using System.Data;
 using System.IO;

@@ -1,5 +1,5 @@
 // Site import, culture change, workflows, documents and relationships of the migration, and the
-// GetFile page of the migrated site (issues 4, 5, 7 and 9).
+// GetFile page of the migrated site.
 using System;
 using System.Data;
 using System.Diagnostics;

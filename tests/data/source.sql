@@ -1,8 +1,8 @@
 -- Database of the sample CMS 1.9a source project (tests/data/source); TestEnvironment runs it.
 
--- Sample CMS 1.9a source database, part 10: users, roles, resources, permissions, relationship
+-- Users, roles, resources, permissions, relationship
 -- names, cultures and applications. CMS_RolePermission rows here use resource permissions only
--- (the join to CMS_Class, part 20, finds nothing for them); the newsletter Modify one maps to three.
+-- (the join to CMS_Class finds nothing for them); the newsletter Modify one maps to three.
 CREATE TABLE CMS_User (UserID INTEGER PRIMARY KEY, UserName NVARCHAR(100) NOT NULL, FirstName NVARCHAR(100), MiddleName NVARCHAR(100),
   LastName NVARCHAR(100), FullName NVARCHAR(450), Email NVARCHAR(100), UserPassword NVARCHAR(100),
   PreferredContentCultureCode NVARCHAR(10), PreferredUICultureCode NVARCHAR(10));
@@ -32,7 +32,7 @@ INSERT INTO CMS_RelationshipName VALUES (1, 'isrelatedto', 'Is related to'), (2,
 INSERT INTO CMS_Culture VALUES (1, 'en-US', 'English'), (2, 'cs-CZ', 'Czech');
 INSERT INTO CMS_Application VALUES (1, 'cms.reports', 'Reports', '~/reports/default.aspx');
 
--- Sample source (CMS 1.9a) database: classes and allowed child classes.
+-- Classes and allowed child classes.
 CREATE TABLE CMS_Class (
     ClassID INTEGER PRIMARY KEY,
     ClassName NVARCHAR(100) NOT NULL,
@@ -53,7 +53,7 @@ INSERT INTO CMS_AllowedChildClasses VALUES (2, 2);
 INSERT INTO CMS_AllowedChildClasses VALUES (2, 4);
 INSERT INTO CMS_AllowedChildClasses VALUES (5, 3);
 
--- Sample CMS 1.9a source database, part 30: the content tree (nodes, the joined view, coupled
+-- The content tree (nodes, the joined view, coupled
 -- tables of menu items, files and articles), versions, ACLs, relationships and workflows.
 -- /home/readme.txt has no FileBinary: its bytes are in Files/home/readme.txt/readme.txt.
 CREATE TABLE CMS_Tree (NodeID INTEGER PRIMARY KEY, AliasPath NVARCHAR(450) NOT NULL, NodeLevel INTEGER NOT NULL, ParentNodeID INTEGER,
@@ -102,8 +102,8 @@ INSERT INTO CMS_Workflow VALUES (1, 'approval', 'Approval');
 INSERT INTO CMS_WorkflowStep VALUES (1, 'edit', 'Edit', 1, 1), (2, 'published', 'Published', 2, 1), (3, 'review', 'Review', 3, 1), (4, 'archived', 'Archived', 4, 1);
 INSERT INTO CMS_WorkflowStepRoles VALUES (3, 3);
 
--- Sample CMS 1.9a source database, part 40: a BizForm and its data, forums, e-commerce, newsletters.
--- The newsletter and its issue are documents (CMS_Tree, part 30) of classes without coupled data here.
+-- A BizForm and its data, forums, e-commerce, newsletters.
+-- The newsletter and its issue are documents (CMS_Tree, above) of classes without coupled data here.
 CREATE TABLE CMS_Form (FormID INTEGER PRIMARY KEY, FormName NVARCHAR NOT NULL, FormDisplayName NVARCHAR,
   FormTableName NVARCHAR, FormSendToEmail NVARCHAR, FormSendFromEmail NVARCHAR, FormItems INTEGER,
   FormReportFields NVARCHAR, FormRedirectToUrl NVARCHAR, FormDisplayText NVARCHAR, FormClearAfterSave BIT);
