@@ -1,19 +1,7 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Configuration;
-using System.IO;
-using System.Linq;
-using System.Runtime.CompilerServices;
-using System.Web.Configuration;
-using System.Web.Security;
-using System.Web.UI;
-using System.Windows.Forms;
 using System.Xml;
-
-using CMS.CMSHelper;
-using CMS.Forums;
-using CMS.SiteProvider;
 
 namespace MigrationToolkit
 {
