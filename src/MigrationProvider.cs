@@ -2293,11 +2293,11 @@ namespace MigrationToolkit
                                     string dataTable = (string)mSourceCoupledTables[classname.ToLower()];
                                     string primaryColumn = (string)mSourcePrimaryColumns[classname.ToLower()];
 
-                                    DataSet ds2 = source.GetDocument(nodeId, dataTable, primaryColumn);
+                                    DataSet dsNodeData = source.GetDocument(nodeId, dataTable, primaryColumn);
 
-                                    if (!DataHelper.DataSourceIsEmpty(ds2))
+                                    if (!DataHelper.DataSourceIsEmpty(dsNodeData))
                                     {
-                                        DataRow drNodeData = ds2.Tables[0].Rows[0];
+                                        DataRow drNodeData = dsNodeData.Tables[0].Rows[0];
 
                                         // Handle single language cultures
                                         switch (classname.ToLower())
